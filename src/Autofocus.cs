@@ -1,0 +1,52 @@
+using System.Collections;
+using UnityEngine;
+using Vuforia;
+using UnityEngine.EventSystems;
+
+public class Autofocus : MonoBehaviour
+{
+    void Start()
+    {
+        VuforiaBehaviour.Instance.RegisterVuforiaStartedCallback(OnVuforiaStarted);
+        VuforiaBehaviour.Instance.RegisterOnPauseCallback(OnPaused);
+    }
+
+    void Update()
+    {
+        // Autofocus while clicking
+
+        if (Input.GetMouseButtonUp(0))
+        {
+            // A tap that selected a UI element counts as a button press, not a focus request.
+            bool over = EventSystem.current.currentSelectedGameObject != null ? true : false;
+
+            if (!over)
+                StartCoroutine(TriggerAutofocus());
+        }
+    }
+
+    void OnVuforiaStarted()
+    {
+        CameraDevice.Instance.SetFocusMode(CameraDevice.FocusMode.FOCUS_MODE_CONTINUOUSAUTO);
+    }
+
+    void OnPaused(bool paused)
+    {
+        if (!paused) // resumed
+        {
+            CameraDevice.Instance.SetFocusMode(CameraDevice.FocusMode.FOCUS_MODE_CONTINUOUSAUTO);
+        }
+    }
+
+    IEnumerator TriggerAutofocus()
+    {
+        // Trigger focus
+        CameraDevice.Instance.SetFocusMode(CameraDevice.FocusMode.FOCUS_MODE_TRIGGERAUTO);
+
+        // Trigger focus runs once. After two seconds continuous autofocus is restored so the
+        // camera keeps refocusing.
+        yield return new WaitForSeconds(2);
+
+        CameraDevice.Instance.SetFocusMode(CameraDevice.FocusMode.FOCUS_MODE_CONTINUOUSAUTO);
+    }
+}

@@ -1,0 +1,73 @@
+using UnityEngine;
+using SolreTor;
+using Network;
+
+namespace Room
+{
+    /// <summary>
+    /// Speed buff scaled by the finger comparison, followed by a simple attack. The buff and attack
+    /// start on each client once the parameter arrives.
+    /// </summary>
+    public class Skill_2017 : Room.Skill_SimpleAtk
+    {
+        public Skill_2017() : base(0)
+        {
+            if (Res.ResManager.Instance.hasInit)
+            {
+                properties = Res.ResManager.Instance.GetSkillPropertiesFromTable("2017");
+            }
+        }
+
+        protected override void OnStart()
+        {
+            // Flow reset. The attack itself starts in SetParamsOnClient, not here.
+            flow = Flow.None;
+            ChangeSkillIndexTo(0);
+
+            if (actor.HasAuthority)
+            {
+                var actors = Actor.FindAllActorsInScene();
+                for (int i = 0; i < actors.Length; i++)
+                {
+                    if (actors[i].actorProperties.Team != actor.actorProperties.Team)
+                    {
+                        target = actors[i] as MyActor;
+                        targetIds = new uint[] { target.actorNetwork.netId.Value };
+                    }
+                }
+
+                // Remains 0 when there is no enemy, but is still broadcast so clients continue.
+                int addSpeed = 0;
+
+                if (target)
+                {
+                    addSpeed = Skill_Utils.GetValueByFGResult(actor.actorProperties.Finger, target.actorProperties.Finger, properties.value1, properties.value2);
+                }
+
+                this.BroadcastParams(addSpeed);
+            }
+        }
+
+        /// <summary>
+        /// Runs on every client, the caster included, so the buff and the attack start together
+        /// everywhere.
+        /// </summary>
+        internal override void SetParamsOnClient(params int[] parames)
+        {
+            int addSpeed = parames[0];
+            this.actor.AddBuff(new Buff_2017(addSpeed));
+
+            if(HaveFlashAnim())
+            {
+                StartFlash();
+            }
+            else
+            {
+                ChangeSkillIndexTo(0);
+                PlaySkillAnim(true);
+
+                ExcuteAtkEffects();
+            }
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using UnityEngine;
+
+//确认碰撞
+public class SureHitBoxCollider : HitBoxCollider {
+	public override void BoxColliderEvent(CommonTrackableEventHandler.HitState state,int cardID)
+	{
+		base.BoxColliderEvent (state, cardID);
+		switch (state) {
+			case CommonTrackableEventHandler.HitState.Leave:
+			{
+				break;
+			}
+			case CommonTrackableEventHandler.HitState.OnHit:
+			{
+				GetComponentInParent<PlayerControl>().HitActorBox(cardID);
+				break;
+			}
+		}
+	}
+}
