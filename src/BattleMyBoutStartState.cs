@@ -1,5 +1,4 @@
 using EVRITRO;
-using EVRITRO_Network.Common;
 
 public class BattleMyBoutStartState : BattleBase
 {

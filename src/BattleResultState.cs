@@ -28,7 +28,7 @@ public class BattleResultState : BattleBase
 	{
 		PanelWait.Show ();
 
-        AccountManager.CheckRewardAction action = BattleManager.GetBattleManager.IsWin ? AccountManager.CheckRewardAction.Victory : AccountManager.CheckRewardAction.Failed;
+        AccountManager.CheckRewardAction action = BattleManager.GetBattleManager.IsWin ? AccountManager.CheckRewardAction.battle_win : AccountManager.CheckRewardAction.battle_lose;
 
 
 		AccountManager.Instance.SubmitBattleResultEveryone(action, SubmitBattleCallBack);

@@ -2,6 +2,7 @@ using LitJson;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using Http = Net.HttpService;
 
 public class DialogInputPrizeCode : MonoBehaviour
 {
@@ -75,7 +76,7 @@ public class DialogInputPrizeCode : MonoBehaviour
 
         string jsonStr = JsonDb.Parse(infoStrcu);
 
-        string encryJson = Fancy.RSA.EncryptedBase64WithPublicPem(jsonStr, "-----BEGIN PUBLIC KEY-----\r\nYOUR_RSA_PUBLIC_KEY\r\n-----END PUBLIC KEY-----");
+        string encryJson = Fancy.RSA.EncryptedBase64WithPublicPem(jsonStr, Fancy.RSA.kRSAPublicKeyPem);
 
         Dictionary<string, string> header = new Dictionary<string, string>{
             {"Authorization", "Bearer "+PanelPrizeDraw.Token}

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using LitJson;
 using UnityEngine;
+using Http = Net.HttpService;
 
 /// <summary>
 /// Lists the player's past prizes fetched from the server, one row per prize.

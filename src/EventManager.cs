@@ -42,9 +42,7 @@ public class EventManager {
 			List<Delegate> delegateList=eventBuffer[eventName];
 			// Count is read on every pass, so a listener added during dispatch is also called.
 			for (int i = 0; i < delegateList.Count; i++) {
-				// The arguments must match each listener's parameters in count and type, or
-				// DynamicInvoke throws.
-				delegateList[i].DynamicInvoke(paramers);
+				delegateList[i].DynamicInvoke(new object[] { paramers });
 			}
 		}
 	}

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Vuforia;
+using EVRITRO;
 
 /// <summary>
 /// Battle board target.

@@ -5,6 +5,7 @@ using LitJson;
 using Account;
 using System;
 using Fancy;
+using Http = Net.HttpService;
 
 /// <summary>
 /// Lobby panel for the prize draw. Loads the prize list, shows the remaining draw count and opens

@@ -1,5 +1,4 @@
 using UnityEngine;
-using BOEL.Action;
 using Vuforia;
 
 /// <summary>

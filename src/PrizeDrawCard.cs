@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using LitJson;
 using Fancy;
+using Http = Net.HttpService;
 
 /// <summary>
 /// Card that flips to reveal a draw. The request finishes first, then the hand animation runs, and

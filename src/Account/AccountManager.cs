@@ -5,6 +5,7 @@ namespace Account
     using LitJson;
     using UnityEngine;
     using UnityEngine.SceneManagement;
+    using Http = Net.HttpService;
 
     /// <summary>
     /// 帐号系统管理

@@ -1,5 +1,5 @@
 using Account;
-using Http;
+using Http = Net.HttpService;
 using LitJson;
 using System.Collections.Generic;
 using UnityEngine;
@@ -20,13 +20,13 @@ namespace Notice
             }
         }
 
-        private HttpCallback successEvent;
+        private Http.HttpCallback successEvent;
         private string wwwUrl = "/api/getNotice";
 
         /// <summary>
         /// Shows the wait panel, then requests the notices; the callback is handed to Http.Get.
         /// </summary>
-        public void GetNoticeUrl(HttpCallback _successEvent)
+        public void GetNoticeUrl(Http.HttpCallback _successEvent)
         {
             successEvent = _successEvent;
             PanelWait.Show();
@@ -42,7 +42,7 @@ namespace Notice
                 { "Authorization", "Bearer " + AccountManager.Instance.Token}
             };
 
-            Http.Http.Get(AccountManager.Instance.ServerUrl + wwwUrl, headers, successEvent);
+            Http.Get(AccountManager.Instance.ServerUrl + wwwUrl, headers, successEvent);
         }
 
         private void PanelWaitHide()

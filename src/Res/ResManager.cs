@@ -1,5 +1,3 @@
-using SolreTor.ActorProperties;
-using SolreTor.Skill;
 using LitJson;
 using UnityEngine;
 

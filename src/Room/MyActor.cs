@@ -1,5 +1,4 @@
 using SolreTor;
-using Protocol;
 using Res;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using SolreTor;
 using System.Collections.Generic;
-using Network;
 
 namespace Room {
     /// <summary>

@@ -1,6 +1,5 @@
 using UnityEngine;
 using SolreTor;
-using Network;
 
 namespace Room
 {
@@ -8,7 +7,7 @@ namespace Room
     /// Speed buff scaled by the finger comparison, followed by a simple attack. The buff and attack
     /// start on each client once the parameter arrives.
     /// </summary>
-    public class Skill_2017 : Room.Skill_SimpleAtk
+    public class Skill_2017 : Skill_SimpleAtk
     {
         public Skill_2017() : base(0)
         {

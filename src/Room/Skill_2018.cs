@@ -6,7 +6,7 @@ namespace Room
     /// <summary>
     /// Fixed buff from value1, then a simple attack.
     /// </summary>
-    public class Skill_2018 : Room.Skill_SimpleAtk
+    public class Skill_2018 : Skill_SimpleAtk
     {
         public Skill_2018() : base(0)
         {

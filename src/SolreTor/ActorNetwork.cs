@@ -9,7 +9,7 @@ namespace SolreTor
         protected Actor actor;
 
         //SyncPropertiesList
-        class PropertiesList : SyncListStruct<ActorProperties.Properties> { }
+        public class PropertiesList : SyncListStruct<ActorProperties.Properties> { }
         PropertiesList propertiesList = new PropertiesList();
 
         void Awake()

@@ -1,4 +1,3 @@
-using Characters;
 using Room;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,4 +1,3 @@
-using Constants;
 using Res;
 using Room;
 using UnityEngine;

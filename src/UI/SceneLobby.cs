@@ -1,6 +1,7 @@
 using UnityEngine;
 using SimpleJSON;
 using Notice;
+using Http = Net.HttpService;
 
 namespace UI
 {

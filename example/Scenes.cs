@@ -1,0 +1,86 @@
+// The scenes: which of the game's MonoBehaviours each scene holds and the named objects its code looks up.
+// Scene art is not here: every scene object is blank and grows what the code asks of it.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+namespace Example
+{
+    public static class Scenes
+    {
+        // scene -> "path under the scene: components"; reference fields are wired to the scene's own object of that type.
+        public static readonly Dictionary<string, string[]> Table = new Dictionary<string, string[]>
+        {
+            { "Entry", new[] { "Canvas: Canvas CanvasScaler", "Canvas/Entry: UI.SceneEntryUIManager" } },
+            { "Lobby", new[] { "Canvas: Canvas CanvasScaler", "Canvas/Lobby: UI.SceneLobby UI_OpenDebug",
+                "Canvas/Up: UI.PanelLobbyUp", "Canvas/Main: UI.PanelLobbyMain", "Canvas/Bottom: UI.PanelLobbyBottom" } },
+            { "Room", new[] { "Canvas: Canvas CanvasScaler", "Canvas/Room: UI.SceneRoom",
+                "Canvas/Room/RoomList: UI.PanelRoomList", "Canvas/Room/InRoom: UI.PanelInRoom", "Canvas/Room/Main: UI.PanelRoomMain" } },
+            { "Activate", new[] { "Canvas: Canvas CanvasScaler", "Canvas/Dialog: Activate.Dialog",
+                "Scanner: Activate.ActivationController UI.PanelScanner CameraQRCodeScanner", "Back: UI.SceneActivateManager" } },
+            { "Show", new[] { "ARCamera: Camera Vuforia.VuforiaBehaviour Autofocus", "Canvas: Canvas CanvasScaler",
+                "Show: UI_ShowManager", "Target1001: Vuforia.ImageTargetBehaviour TrackableListener",
+                "Target1003: Vuforia.ImageTargetBehaviour TrackableListener", "CloudReco: Vuforia.CloudRecoBehaviour MyCloudRecoEventHandler" } },
+            { "ActorTest", new[] { "Canvas: Canvas CanvasScaler", "ActorTest: ActorTest", "ActorHolder:" } },
+        };
+
+        public static void Build(string scene)
+        {
+            string[] entries;
+            if (!Table.TryGetValue(scene, out entries)) { Debug.LogError("No scene " + scene); return; }
+            var made = new List<Component>();
+            var roots = new List<GameObject>();
+            foreach (var entry in entries)
+            {
+                int colon = entry.IndexOf(':');
+                var go = Path(entry.Substring(0, colon), roots);
+                foreach (var name in entry.Substring(colon + 1).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+                    made.Add(go.AddComponent(Find(name)));
+            }
+            foreach (var c in made) Wire(c, made);
+            foreach (var go in roots) { EngineHost.MakeBlank(go); go.SetActive(true); }
+        }
+
+        static GameObject Path(string path, List<GameObject> roots)
+        {
+            Transform parent = null;
+            foreach (var part in path.Split('/'))
+            {
+                var t = parent == null ? roots.Select(r => r.transform).FirstOrDefault(r => r.name == part) : parent.Find(part);
+                if (t == null)
+                {
+                    var go = new GameObject(part);
+                    if (parent == null) { go.SetActive(false); roots.Add(go); }
+                    else go.transform.SetParent(parent, false);
+                    t = go.transform;
+                }
+                parent = t;
+            }
+            return parent.gameObject;
+        }
+
+        public static Type Find(string name)
+        {
+            foreach (var asm in new[] { typeof(BSceneLoading).Assembly, typeof(Object).Assembly })
+            {
+                var t = asm.GetType(name) ?? asm.GetType("UnityEngine." + name) ?? asm.GetType("UnityEngine.UI." + name);
+                if (t != null) return t;
+            }
+            throw new ArgumentException("No type " + name);
+        }
+
+        // A public reference field takes the scene's own object of its type, else a blank grows in its place.
+        static void Wire(Component c, List<Component> made)
+        {
+            foreach (var f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+            {
+                if (!typeof(Component).IsAssignableFrom(f.FieldType) || f.GetValue(c) as Object) continue;
+                var own = made.FirstOrDefault(m => m != c && f.FieldType.IsInstanceOfType(m));
+                if (own != null) f.SetValue(c, own);
+            }
+        }
+    }
+}

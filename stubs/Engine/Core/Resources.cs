@@ -1,0 +1,94 @@
+// Stand-in for Unity's Resources: text files under a Resources folder, blank placeholders for art.
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace UnityEngine
+{
+    public static class Resources
+    {
+        static readonly Dictionary<string, Object> s_Cache = new Dictionary<string, Object>();
+        static readonly string[] s_TextExts = { ".json", ".txt", ".bytes", ".xml", ".csv" };
+        static string s_Root;
+
+        internal static void Reset() { s_Cache.Clear(); s_Root = null; }
+
+        static string Root
+        {
+            get
+            {
+                if (s_Root != null) return s_Root;
+                s_Root = Environment.GetEnvironmentVariable("UNITY_RESOURCES");
+                if (string.IsNullOrEmpty(s_Root)) s_Root = Search(Directory.GetCurrentDirectory()) ?? Search(AppDomain.CurrentDomain.BaseDirectory) ?? "Resources";
+                return s_Root;
+            }
+        }
+
+        static string Search(string dir)
+        {
+            for (var d = new DirectoryInfo(dir); d != null; d = d.Parent)
+            {
+                var r = Path.Combine(d.FullName, "Resources");
+                if (d.Name == "Resources") return d.FullName;
+                if (Directory.Exists(r)) return r;
+            }
+            return null;
+        }
+
+        static string FindFile(string path)
+        {
+            var full = Path.Combine(Root, path);
+            var dir = Path.GetDirectoryName(full);
+            if (!Directory.Exists(dir)) return null;
+            foreach (var f in Directory.GetFiles(dir, Path.GetFileName(full) + ".*"))
+                if (Path.GetFileNameWithoutExtension(f) == Path.GetFileName(full) && !f.EndsWith(".meta")) return f;
+            return null;
+        }
+
+        public static Object Load(string path) { return Load(path, typeof(Object)); }
+
+        public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
+
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            path = path.Trim('/');
+            Object o;
+            if (s_Cache.TryGetValue(path, out o) && systemTypeInstance.IsInstanceOfType(o)) return o;
+            string key = path + "|" + systemTypeInstance.FullName;
+            if (s_Cache.TryGetValue(key, out o)) return o;
+            o = Create(path, systemTypeInstance);
+            if (o != null) s_Cache[s_Cache.ContainsKey(path) ? key : path] = o;
+            return o;
+        }
+
+        static Object Create(string path, Type type)
+        {
+            string name = path.Substring(path.LastIndexOf('/') + 1);
+            var file = FindFile(path);
+            if (file != null && Array.IndexOf(s_TextExts, Path.GetExtension(file).ToLowerInvariant()) >= 0 && type.IsAssignableFrom(typeof(TextAsset)))
+                return new TextAsset(File.ReadAllText(file)) { name = name };
+            if (type == typeof(TextAsset)) return null;
+            if (type == typeof(Object) || type == typeof(GameObject)) return Placeholder.Make(name, false, 0);
+            if (typeof(Component).IsAssignableFrom(type)) return Placeholder.Make(name, false, 0).FindOrGrow(type);
+            return Placeholder.Asset(type, name);
+        }
+
+        public static T[] LoadAll<T>(string path) where T : Object
+        {
+            var list = new List<T>();
+            var dir = Path.Combine(Root, path.Trim('/'));
+            if (!Directory.Exists(dir)) return list.ToArray();
+            var files = Directory.GetFiles(dir);
+            Array.Sort(files, StringComparer.Ordinal);
+            foreach (var f in files)
+            {
+                if (f.EndsWith(".meta")) continue;
+                var o = Load(path.Trim('/') + "/" + Path.GetFileNameWithoutExtension(f), typeof(T)) as T;
+                if (o != null) list.Add(o);
+            }
+            return list.ToArray();
+        }
+
+        public static void UnloadUnusedAssets() { }
+    }
+}

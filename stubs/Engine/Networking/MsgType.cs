@@ -1,0 +1,15 @@
+// Stand-in for UNet's MsgType: the built-in message ids (all below 48).
+namespace UnityEngine.Networking
+{
+    public class MsgType
+    {
+        internal const short ObjectDestroy = 1;
+        internal const short ObjectSpawn = 3;
+
+        public const short Connect = 32;
+        public const short Disconnect = 33;
+        public const short Error = 34;
+
+        internal const short Ready = 35;
+    }
+}

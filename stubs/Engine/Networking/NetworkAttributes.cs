@@ -1,0 +1,22 @@
+// Stand-in for UNet's [Command], [ClientRpc] and [NetworkSettings]: attributes only (there is no weaver).
+using System;
+
+namespace UnityEngine.Networking
+{
+    [AttributeUsage(AttributeTargets.Method)]
+    public class CommandAttribute : Attribute
+    {
+    }
+
+    [AttributeUsage(AttributeTargets.Method)]
+    public class ClientRpcAttribute : Attribute
+    {
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public class NetworkSettingsAttribute : Attribute
+    {
+        public int channel;
+        public float sendInterval = 0.1f;
+    }
+}
