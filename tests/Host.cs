@@ -9,7 +9,7 @@ using Xunit;
 
 public static class Host
 {
-    public const int Port = 18028;
+    public static readonly int Port = int.Parse(Environment.GetEnvironmentVariable("TEST_SERVER_PORT") ?? "18028");
     static bool serverUp;
 
     // Boots the engine on a scene with an empty data folder (or the one given) and the server stand-in behind http_proxy.
