@@ -32,7 +32,7 @@ namespace Example
             EngineHost.RunUntil(() => Time.time >= end || EngineHost.QuitRequested, 600);
         }
 
-        // One line of input: press, type, key, card, scan, wait, screen, quit.
+        // One line of input: press, type, key, card, scan, tap, wait, screen, quit.
         public static void Do(string line)
         {
             var w = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
@@ -44,10 +44,11 @@ namespace Example
                 case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1])); break;
                 case "card": Card(w[1], w[2], w.Skip(3).Select(float.Parse).ToArray()); break;
                 case "scan": CameraQRCodeScanner.HandCode(string.Join(" ", w.Skip(1))); break;
+                case "tap": Input.Click(Vector3.zero); break;
                 case "wait": Settle(float.Parse(w[1])); break;
                 case "screen": Console.Write(Screen()); break;
                 case "quit": Application.Quit(); break;
-                default: Console.WriteLine("? press|type|key|card|scan|wait|screen|quit"); break;
+                default: Console.WriteLine("? press|type|key|card|scan|tap|wait|screen|quit"); break;
             }
         }
 
