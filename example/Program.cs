@@ -32,7 +32,7 @@ namespace Example
             EngineHost.RunUntil(() => Time.time >= end || EngineHost.QuitRequested, 600);
         }
 
-        // One line of input: press, type, key, card, scan, wait, screen, quit.
+        // One line of input: press, type, key, card, scan, cloud, tap, app, wait, screen, quit.
         public static void Do(string line)
         {
             var w = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
@@ -44,10 +44,13 @@ namespace Example
                 case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1])); break;
                 case "card": Card(w[1], w[2], w.Skip(3).Select(float.Parse).ToArray()); break;
                 case "scan": CameraQRCodeScanner.HandCode(string.Join(" ", w.Skip(1))); break;
+                case "cloud": Cloud(w[1], w.Skip(2).ToArray()); break;
+                case "tap": Tap(float.Parse(w[1]), float.Parse(w[2]), w.Length > 3 ? w[3] : null); break;
+                case "app": EngineHost.Focus(w[1] == "back"); break;
                 case "wait": Settle(float.Parse(w[1])); break;
                 case "screen": Console.Write(Screen()); break;
                 case "quit": Application.Quit(); break;
-                default: Console.WriteLine("? press|type|key|card|scan|wait|screen|quit"); break;
+                default: Console.WriteLine("? press|type|key|card|scan|cloud|tap|app|wait|screen|quit"); break;
             }
         }
 
@@ -80,6 +83,24 @@ namespace Example
             if (pos.Length == 3) target.transform.position = new Vector3(pos[0], pos[1], pos[2]);
             if (verb == "show") target.SetStatus(TrackableBehaviour.Status.TRACKED);
             if (verb == "hide") target.SetStatus(TrackableBehaviour.Status.NOT_FOUND);
+        }
+
+        // The cloud recogniser: an error by its name (init or search), else a result <targetName> <uniqueId> [metadata].
+        static void Cloud(string first, string[] rest)
+        {
+            var reco = Object.FindObjectOfType<CloudRecoBehaviour>();
+            TargetFinder.InitState init;
+            TargetFinder.UpdateState update;
+            if (Enum.TryParse(first, out init)) reco.FailInit(init);
+            else if (Enum.TryParse(first, out update)) reco.FailUpdate(update);
+            else reco.HandResult(new TargetFinder.TargetSearchResult { TargetName = first, UniqueTargetId = rest[0], MetaData = string.Join(" ", rest.Skip(1)) });
+        }
+
+        // A tap at a screen point; over a UI object (by name), that object is the one selected.
+        static void Tap(float x, float y, string ui)
+        {
+            UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject = ui != null ? GameObject.Find(ui) : null;
+            Input.Click(new Vector3(x, y, 0));
         }
 
         // The screen: the active objects (panels, dialogs) with the game's components on them and their texts.

@@ -21,9 +21,11 @@ namespace Example
                 "Canvas/Room/RoomList: UI.PanelRoomList", "Canvas/Room/InRoom: UI.PanelInRoom", "Canvas/Room/Main: UI.PanelRoomMain" } },
             { "Activate", new[] { "Canvas: Canvas CanvasScaler", "Canvas/Dialog: Activate.Dialog",
                 "Scanner: Activate.ActivationController UI.PanelScanner CameraQRCodeScanner", "Back: UI.SceneActivateManager" } },
-            { "Show", new[] { "ARCamera: Camera Vuforia.VuforiaBehaviour Autofocus", "Canvas: Canvas CanvasScaler",
-                "Show: UI_ShowManager", "Target1001: Vuforia.ImageTargetBehaviour TrackableListener",
-                "Target1003: Vuforia.ImageTargetBehaviour TrackableListener", "CloudReco: Vuforia.CloudRecoBehaviour MyCloudRecoEventHandler" } },
+            { "Show", new[] { "ARCamera: Camera Vuforia.VuforiaBehaviour Autofocus",
+                "Show: UI_ShowManager _arCamera_obj=ARCamera _uiCanvas=Show/Canvas _alltag=ImageTargets", "Show/Canvas: Canvas CanvasScaler",
+                "ImageTargets/1001: Vuforia.ImageTargetBehaviour TrackableListener", "ImageTargets/1003: Vuforia.ImageTargetBehaviour TrackableListener",
+                "CloudReco: Vuforia.CloudRecoBehaviour MyCloudRecoEventHandler imageTargetPrefab=CloudReco/ImageTarget",
+                "CloudReco/ImageTarget: Vuforia.ImageTargetBehaviour CloudTargetResult" } },
             { "ActorTest", new[] { "Canvas: Canvas CanvasScaler", "ActorTest: ActorTest", "ActorHolder:" } },
         };
 
@@ -33,14 +35,17 @@ namespace Example
             if (!Table.TryGetValue(scene, out entries)) { Debug.LogError("No scene " + scene); return; }
             var made = new List<Component>();
             var roots = new List<GameObject>();
+            var links = new List<KeyValuePair<GameObject, string>>();
             foreach (var entry in entries)
             {
                 int colon = entry.IndexOf(':');
                 var go = Path(entry.Substring(0, colon), roots);
                 foreach (var name in entry.Substring(colon + 1).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
-                    made.Add(go.AddComponent(Find(name)));
+                    if (name.Contains("=")) links.Add(new KeyValuePair<GameObject, string>(go, name));
+                    else made.Add(go.AddComponent(Find(name)));
             }
             foreach (var c in made) Wire(c, made);
+            foreach (var l in links) Link(l.Key, l.Value.Split('='), roots);
             foreach (var go in roots) { EngineHost.MakeBlank(go); go.SetActive(true); }
         }
 
@@ -70,6 +75,17 @@ namespace Example
                 if (t != null) return t;
             }
             throw new ArgumentException("No type " + name);
+        }
+
+        // "field=path": a GameObject or Transform field of the object's components takes the scene object at that path.
+        static void Link(GameObject go, string[] link, List<GameObject> roots)
+        {
+            var target = Path(link[1], roots);
+            foreach (var c in go.transform.GetComponents<MonoBehaviour>())
+            {
+                var f = c.GetType().GetField(link[0], BindingFlags.Instance | BindingFlags.Public);
+                if (f != null) f.SetValue(c, f.FieldType == typeof(Transform) ? (object)target.transform : target);
+            }
         }
 
         // A public reference field takes the scene's own object of its type, else a blank grows in its place.

@@ -21,10 +21,15 @@ namespace Vuforia
             mStartedCallbacks.Add(callback);
         }
 
-        // Kept; the device is never paused here.
+        // Called with true when the app loses focus (the camera pauses), false when it is back.
         public void RegisterOnPauseCallback(Action<bool> callback)
         {
             mPauseCallbacks.Add(callback);
+        }
+
+        void OnApplicationFocus(bool hasFocus)
+        {
+            foreach (Action<bool> a in mPauseCallbacks.ToArray()) a(!hasFocus);
         }
 
         void Update()
@@ -73,6 +78,7 @@ namespace Vuforia
             if (mInited) return false;
             mInited = true;
             mDirection = direction;
+            Debug.Log("Camera opened " + direction);
             return true;
         }
 
@@ -101,8 +107,12 @@ namespace Vuforia
             return mDirection;
         }
 
+        // Host view of the focus mode last set.
+        public FocusMode CurrentFocusMode { get { return mFocusMode; } }
+
         public bool SetFocusMode(FocusMode mode)
         {
+            Debug.Log("Camera focus mode " + mode);
             mFocusMode = mode;
             return true;
         }

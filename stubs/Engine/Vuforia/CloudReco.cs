@@ -64,6 +64,7 @@ namespace Vuforia
 
         public void ClearTrackables(bool destroyGameObjects)
         {
+            Debug.Log("Cloud targets cleared: " + mEnabled.Count);
             foreach (ImageTargetAbstractBehaviour t in mEnabled)
             {
                 if (!t) continue;
@@ -120,6 +121,12 @@ namespace Vuforia
         {
             if (!mEnabled) return;
             foreach (ICloudRecoEventHandler h in mHandlers.ToArray()) h.OnNewSearchResult(r);
+        }
+
+        // Host hook: a search failed with e.
+        public void FailUpdate(TargetFinder.UpdateState e)
+        {
+            foreach (ICloudRecoEventHandler h in mHandlers.ToArray()) h.OnUpdateError(e);
         }
 
         // Host hook: the recogniser failed to start with e.
