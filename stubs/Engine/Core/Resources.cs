@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -68,9 +69,22 @@ namespace UnityEngine
             if (file != null && Array.IndexOf(s_TextExts, Path.GetExtension(file).ToLowerInvariant()) >= 0 && type.IsAssignableFrom(typeof(TextAsset)))
                 return new TextAsset(File.ReadAllText(file)) { name = name };
             if (type == typeof(TextAsset)) return null;
-            if (type == typeof(Object) || type == typeof(GameObject)) return Placeholder.Make(name, false, 0);
-            if (typeof(Component).IsAssignableFrom(type)) return Placeholder.Make(name, false, 0).FindOrGrow(type);
+            if (type == typeof(Object) || type == typeof(GameObject)) return Prefab(file, name);
+            if (typeof(Component).IsAssignableFrom(type)) return Prefab(file, name).FindOrGrow(type);
             return Placeholder.Asset(type, name);
+        }
+
+        // A .prefab file names the components on its root (full type names); what else the code asks of it grows.
+        static GameObject Prefab(string file, string name)
+        {
+            var go = Placeholder.Make(name, false, 0);
+            if (file != null && file.EndsWith(".prefab"))
+                foreach (var n in File.ReadAllText(file).Split((char[])null, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    var t = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(n)).FirstOrDefault(x => x != null);
+                    if (t == null) Debug.LogError("No type " + n + " for " + file); else go.AddComponent(t);
+                }
+            return go;
         }
 
         public static T[] LoadAll<T>(string path) where T : Object
