@@ -40,6 +40,7 @@ namespace Example
             switch (w[0])
             {
                 case "press": Press(w[1], w[2], w.Skip(3).ToArray()); break;
+                case "click": Object.FindObjectsOfType<Button>().First(b => b.name == w[1] && b.gameObject.activeInHierarchy).onClick.Invoke(); break;
                 case "type": ((InputField)Field(w[1], w[2])).text = string.Join(" ", w.Skip(3)); break;
                 case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1])); break;
                 case "card": Card(w[1], w[2], w.Skip(3).Select(float.Parse).ToArray()); break;

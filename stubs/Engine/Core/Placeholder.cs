@@ -41,6 +41,11 @@ namespace UnityEngine
             if (depth >= MaxDepth || c.GetType().Assembly == typeof(Object).Assembly) return;
             foreach (var f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
             {
+                var slots = f.GetValue(c) as Object[];   // an array the script sized itself: each empty slot grows a child
+                var et = slots == null ? null : slots.GetType().GetElementType();
+                if (et == typeof(GameObject) || (typeof(Component).IsAssignableFrom(et) && !et.IsAbstract))
+                    for (int i = 0; i < slots.Length; i++)
+                        if (slots[i] == null) slots[i] = Slot(Child(c.gameObject, f.Name + i, depth + 1).gameObject, et);
                 if (f.IsInitOnly || f.GetValue(c) != null) continue;
                 var t = f.FieldType;
                 object v = null;
@@ -54,5 +59,7 @@ namespace UnityEngine
                 if (v != null) f.SetValue(c, v);
             }
         }
+
+        static Object Slot(GameObject go, Type t) { return t == typeof(GameObject) ? (Object)go : go.AddComponent(t); }
     }
 }

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -68,9 +69,33 @@ namespace UnityEngine
             if (file != null && Array.IndexOf(s_TextExts, Path.GetExtension(file).ToLowerInvariant()) >= 0 && type.IsAssignableFrom(typeof(TextAsset)))
                 return new TextAsset(File.ReadAllText(file)) { name = name };
             if (type == typeof(TextAsset)) return null;
-            if (type == typeof(Object) || type == typeof(GameObject)) return Placeholder.Make(name, false, 0);
-            if (typeof(Component).IsAssignableFrom(type)) return Placeholder.Make(name, false, 0).FindOrGrow(type);
+            if (type == typeof(Object) || type == typeof(GameObject)) return Prefab(file, name);
+            if (typeof(Component).IsAssignableFrom(type)) return Prefab(file, name).FindOrGrow(type);
+            // Art the repository holds (a folder of its files) is complete: a name missing from it loads nothing.
+            if (file == null && Directory.Exists(Path.GetDirectoryName(Path.Combine(Root, path)))) return null;
             return Placeholder.Asset(type, name);
+        }
+
+        // A .prefab file names the components on its root (full type names); a line starting "child/path:" puts them on
+        // that child, and "field=value" after a type sets a string field of it. What else the code asks of it grows.
+        static GameObject Prefab(string file, string name)
+        {
+            var go = Placeholder.Make(name, false, 0);
+            if (file != null && file.EndsWith(".prefab"))
+                foreach (var line in File.ReadAllLines(file))
+                {
+                    var words = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+                    var target = words.Length > 0 && words[0].EndsWith(":") ? go.transform.Find(words[0].TrimEnd(':')).gameObject : go;
+                    Component last = null;
+                    foreach (var n in words.Skip(target == go ? 0 : 1))
+                    {
+                        int eq = n.IndexOf('=');
+                        if (eq > 0) { last.GetType().GetField(n.Substring(0, eq)).SetValue(last, n.Substring(eq + 1)); continue; }
+                        var t = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(n)).FirstOrDefault(x => x != null);
+                        if (t == null) Debug.LogError("No type " + n + " for " + file); else last = target.AddComponent(t);
+                    }
+                }
+            return go;
         }
 
         public static T[] LoadAll<T>(string path) where T : Object
