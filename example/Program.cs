@@ -32,7 +32,7 @@ namespace Example
             EngineHost.RunUntil(() => Time.time >= end || EngineHost.QuitRequested, 600);
         }
 
-        // One line of input: press, type, key, card, scan, cloud, tap, app, wait, screen, quit.
+        // One line of input: press, click, type, key, card, scan, cloud, tap, app, wait, screen, quit.
         public static void Do(string line)
         {
             var w = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
@@ -40,6 +40,7 @@ namespace Example
             switch (w[0])
             {
                 case "press": Press(w[1], w[2], w.Skip(3).ToArray()); break;
+                case "click": Object.FindObjectsOfType<Button>().First(b => b.name == w[1] && b.gameObject.activeInHierarchy).onClick.Invoke(); break;
                 case "type": ((InputField)Field(w[1], w[2])).text = string.Join(" ", w.Skip(3)); break;
                 case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1])); break;
                 case "card": Card(w[1], w[2], w.Skip(3).Select(float.Parse).ToArray()); break;
@@ -50,7 +51,7 @@ namespace Example
                 case "wait": Settle(float.Parse(w[1])); break;
                 case "screen": Console.Write(Screen()); break;
                 case "quit": Application.Quit(); break;
-                default: Console.WriteLine("? press|type|key|card|scan|cloud|tap|app|wait|screen|quit"); break;
+                default: Console.WriteLine("? press|click|type|key|card|scan|cloud|tap|app|wait|screen|quit"); break;
             }
         }
 

@@ -71,18 +71,29 @@ namespace UnityEngine
             if (type == typeof(TextAsset)) return null;
             if (type == typeof(Object) || type == typeof(GameObject)) return Prefab(file, name);
             if (typeof(Component).IsAssignableFrom(type)) return Prefab(file, name).FindOrGrow(type);
+            // Art the repository holds (a folder of its files) is complete: a name missing from it loads nothing.
+            if (file == null && Directory.Exists(Path.GetDirectoryName(Path.Combine(Root, path)))) return null;
             return Placeholder.Asset(type, name);
         }
 
-        // A .prefab file names the components on its root (full type names); what else the code asks of it grows.
+        // A .prefab file names the components on its root (full type names); a line starting "child/path:" puts them on
+        // that child, and "field=value" after a type sets a string field of it. What else the code asks of it grows.
         static GameObject Prefab(string file, string name)
         {
             var go = Placeholder.Make(name, false, 0);
             if (file != null && file.EndsWith(".prefab"))
-                foreach (var n in File.ReadAllText(file).Split((char[])null, StringSplitOptions.RemoveEmptyEntries))
+                foreach (var line in File.ReadAllLines(file))
                 {
-                    var t = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(n)).FirstOrDefault(x => x != null);
-                    if (t == null) Debug.LogError("No type " + n + " for " + file); else go.AddComponent(t);
+                    var words = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+                    var target = words.Length > 0 && words[0].EndsWith(":") ? go.transform.Find(words[0].TrimEnd(':')).gameObject : go;
+                    Component last = null;
+                    foreach (var n in words.Skip(target == go ? 0 : 1))
+                    {
+                        int eq = n.IndexOf('=');
+                        if (eq > 0) { last.GetType().GetField(n.Substring(0, eq)).SetValue(last, n.Substring(eq + 1)); continue; }
+                        var t = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(n)).FirstOrDefault(x => x != null);
+                        if (t == null) Debug.LogError("No type " + n + " for " + file); else last = target.AddComponent(t);
+                    }
                 }
             return go;
         }
