@@ -84,7 +84,7 @@ namespace UI
         }
         void OnRoomFull(NetworkMessage netMsg)
         {
-            
+            BackToRoomList();
         }
         void OnBeKickOut(NetworkMessage netMsg)
         {

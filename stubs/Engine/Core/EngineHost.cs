@@ -24,6 +24,7 @@ namespace UnityEngine
         static readonly Queue<Action> s_Posts = new Queue<Action>();
         static string s_PendingScene;
         static int s_Frame;
+        static readonly bool s_RealTime = Environment.GetEnvironmentVariable("UNITY_REALTIME") != null;
 
         public static Action<string> SceneBuilder;
 
@@ -72,11 +73,13 @@ namespace UnityEngine
         public static bool RunUntil(Func<bool> cond, float realSecondsTimeout)
         {
             var watch = Stopwatch.StartNew();
+            float start = Time.unscaledTime;
             while (!cond())
             {
                 if (watch.Elapsed.TotalSeconds > realSecondsTimeout) return cond();
                 Frame();
-                Thread.Sleep(2);
+                // UNITY_REALTIME set: frames keep pace with the wall clock, as players on two machines do.
+                Thread.Sleep(Math.Max(2, s_RealTime ? (int)((Time.unscaledTime - start - watch.Elapsed.TotalSeconds) * 1000) : 0));
             }
             return true;
         }

@@ -39,18 +39,27 @@ namespace UnityEngine
         internal static void Fill(Component c, int depth)
         {
             if (depth >= MaxDepth || c.GetType().Assembly == typeof(Object).Assembly) return;
+            Fill(c, c.gameObject, depth);
+        }
+
+        // Also the fields of a [Serializable] plain class the component holds: Unity makes those, never null.
+        static void Fill(object c, GameObject go, int depth)
+        {
             foreach (var f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
             {
                 if (f.IsInitOnly || f.GetValue(c) != null) continue;
                 var t = f.FieldType;
                 object v = null;
-                if (t == typeof(GameObject)) v = Child(c.gameObject, f.Name, depth + 1).gameObject;
+                if (t == typeof(GameObject)) v = Child(go, f.Name, depth + 1).gameObject;
                 else if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract)
-                    v = Child(c.gameObject, f.Name, depth + 1).gameObject.AddComponent(t);
+                    v = Child(go, f.Name, depth + 1).gameObject.AddComponent(t);
                 else if (typeof(Object).IsAssignableFrom(t)) v = Asset(t, f.Name);
                 else if (t.IsArray && typeof(Object).IsAssignableFrom(t.GetElementType())) v = Array.CreateInstance(t.GetElementType(), 0);
                 else if (t.IsGenericType && t.GetGenericArguments().Length == 1 && typeof(Object).IsAssignableFrom(t.GetGenericArguments()[0])
                          && typeof(IList).IsAssignableFrom(t) && !t.IsAbstract) v = Activator.CreateInstance(t);
+                else if (depth + 1 < MaxDepth && t.IsClass && t.IsSerializable && !t.IsGenericType && t.Assembly != typeof(string).Assembly
+                         && !typeof(Object).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null)
+                    Fill(v = Activator.CreateInstance(t), Child(go, f.Name, depth + 1).gameObject, depth + 1);
                 if (v != null) f.SetValue(c, v);
             }
         }
