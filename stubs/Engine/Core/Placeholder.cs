@@ -51,7 +51,7 @@ namespace UnityEngine
                 var et = slots == null ? null : slots.GetType().GetElementType();
                 if (et == typeof(GameObject) || (typeof(Component).IsAssignableFrom(et) && !et.IsAbstract))
                     for (int i = 0; i < slots.Length; i++)
-                        if (slots[i] == null) slots[i] = Slot(Child(c.gameObject, f.Name + i, depth + 1).gameObject, et);
+                        if (slots[i] == null) slots[i] = Slot(Child(go, f.Name + i, depth + 1).gameObject, et);
                 if (f.IsInitOnly || f.GetValue(c) != null) continue;
                 var t = f.FieldType;
                 object v = null;
