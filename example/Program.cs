@@ -32,7 +32,7 @@ namespace Example
             EngineHost.RunUntil(() => Time.time >= end || EngineHost.QuitRequested, 600);
         }
 
-        // One line of input: press, type, key, card, scan, wait, screen, quit.
+        // One line of input: press, type, set (an inspector string field), key, click, card, scan, wait, screen, quit.
         public static void Do(string line)
         {
             var w = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
@@ -41,13 +41,15 @@ namespace Example
             {
                 case "press": Press(w[1], w[2], w.Skip(3).ToArray()); break;
                 case "type": ((InputField)Field(w[1], w[2])).text = string.Join(" ", w.Skip(3)); break;
+                case "set": Live(w[1]).GetType().GetField(w[2]).SetValue(Live(w[1]), w[3]); break;
                 case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1])); break;
+                case "click": Input.Click(new Vector3(float.Parse(w[1]), float.Parse(w[2]), 0f), w.Length > 3 ? int.Parse(w[3]) : 0); break;
                 case "card": Card(w[1], w[2], w.Skip(3).Select(float.Parse).ToArray()); break;
                 case "scan": CameraQRCodeScanner.HandCode(string.Join(" ", w.Skip(1))); break;
                 case "wait": Settle(float.Parse(w[1])); break;
                 case "screen": Console.Write(Screen()); break;
                 case "quit": Application.Quit(); break;
-                default: Console.WriteLine("? press|type|key|card|scan|wait|screen|quit"); break;
+                default: Console.WriteLine("? press|type|set|key|click|card|scan|wait|screen|quit"); break;
             }
         }
 
@@ -59,11 +61,11 @@ namespace Example
             return c;
         }
 
-        // A button press calls the component's public handler, as its Button.onClick would.
+        // A button press calls the component's handler, as its Button.onClick (or an OnGUI button) would.
         static void Press(string type, string method, string[] args)
         {
             var c = Live(type);
-            var m = c.GetType().GetMethods().First(x => x.Name == method && x.GetParameters().Length == args.Length);
+            var m = c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).First(x => x.Name == method && x.GetParameters().Length == args.Length);
             m.Invoke(c, m.GetParameters().Select((p, i) => Convert.ChangeType(args[i], p.ParameterType)).ToArray());
         }
 

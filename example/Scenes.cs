@@ -29,6 +29,7 @@ namespace Example
 
         public static void Build(string scene)
         {
+            Prefabs();
             string[] entries;
             if (!Table.TryGetValue(scene, out entries)) { Debug.LogError("No scene " + scene); return; }
             var made = new List<Component>();
@@ -42,6 +43,47 @@ namespace Example
             }
             foreach (var c in made) Wire(c, made);
             foreach (var go in roots) { EngineHost.MakeBlank(go); go.SetActive(true); }
+        }
+
+        // The fighter prefabs as their art is made for the code: MyActor (its properties, network, combat and state parts),
+        // an enabled box collider on the root for bullets, and skill configs 0 normal attack, 1-3 the attack skills', 4 the
+        // combo's, 5 chant, 6 flash. Attack configs hold a body effect (0), a bullet from a fire point (1), a hit effect (2)
+        // and two body effects (3, 4: trails, or the bolt's hit); the combo holds its one buff effect; the chant one effect
+        // with no particle; the flash one body effect.
+        static void Prefabs()
+        {
+            string[] anims = { "attack", "skill1", "skill2", "skill3", "skill4", "chant", "flash" };
+            foreach (var prefab in Resources.LoadAll<GameObject>("Prefabs/Battle/Actor"))
+            {
+                prefab.GetComponent<Room.MyActor>();
+                var combat = prefab.GetComponent<SolreTor.ActorCombat>();
+                if (combat.skillConfigs.Count > 0) continue;
+                prefab.GetComponent<BoxCollider>().enabled = true;
+                Transform root = prefab.transform;
+                for (int i = 0; i < anims.Length; i++)
+                {
+                    var config = new SolreTor.ActorCombat.SkillConfig { animName = anims[i] };
+                    Func<bool, float, SolreTor.ActorCombat.Effect> effect = (mounted, delay) => new SolreTor.ActorCombat.Effect
+                    {
+                        particle = mounted ? root.Find(anims[i] + config.effects.Count).gameObject
+                            : Resources.Load<GameObject>("Effects/" + prefab.name + "/" + anims[i] + config.effects.Count),
+                        spawnDelay = delay, lifeTime = 0.5f, flySpeed = 10f,
+                    };
+                    if (i == 4) config.effects.Add(effect(false, 0.2f));
+                    else if (i == 5) config.effects.Add(new SolreTor.ActorCombat.Effect { spawnDelay = 0.3f, flySpeed = 10f });
+                    else if (i == 6) config.effects.Add(effect(true, 0f));
+                    else
+                    {
+                        config.effects.Add(effect(true, 0.1f));
+                        config.effects.Add(effect(false, 0.3f));
+                        config.effects[1].createPoint = root.Find("firePoint");
+                        config.effects.Add(effect(false, 0.1f));
+                        config.effects.Add(effect(true, 0f));
+                        config.effects.Add(effect(true, 0f));
+                    }
+                    combat.skillConfigs.Add(config);
+                }
+            }
         }
 
         static GameObject Path(string path, List<GameObject> roots)

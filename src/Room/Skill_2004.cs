@@ -218,7 +218,7 @@ namespace Room {
             else if (currSkillIndex == 0)
             {
                 //注意第2个特效的粒子是SMR物体的子集（特殊处理）
-                if (config.effects[1].particle || !config.effects[1].particle.transform.parent)
+                if (config.effects[1].particle && !config.effects[1].particle.transform.parent)
                 {
                     SolreTor.ActorCombat.Effect effect = GetEffectByIndex(effectIndex);
                     if (effect.particle)

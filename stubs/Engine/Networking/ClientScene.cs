@@ -12,6 +12,9 @@ namespace UnityEngine.Networking
 
         public static bool ready { get; internal set; }
 
+        // The connection made ready: the one a client's sync list changes go out on.
+        internal static NetworkConnection readyConnection { get; private set; }
+
         public static Dictionary<NetworkInstanceId, NetworkIdentity> objects
         {
             get { return spawnedObjects; }
@@ -44,6 +47,7 @@ namespace UnityEngine.Networking
                 return false;
             }
             ready = true;
+            readyConnection = conn;
             return conn.SendBytes(MsgType.Ready, new byte[0]);
         }
 
@@ -126,6 +130,7 @@ namespace UnityEngine.Networking
             identity.isLocalPlayer = msg.isLocalPlayer;
             identity.hasAuthority = msg.hasAuthority;
             spawnedObjects[netId] = identity;
+            SyncLists.Of(identity);
             StartClient(identity);
         }
 

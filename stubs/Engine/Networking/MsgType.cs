@@ -5,6 +5,7 @@ namespace UnityEngine.Networking
     {
         internal const short ObjectDestroy = 1;
         internal const short ObjectSpawn = 3;
+        internal const short SyncList = 9;
 
         public const short Connect = 32;
         public const short Disconnect = 33;

@@ -93,6 +93,11 @@ namespace UnityEngine.Networking
                 ClientScene.OnObjectDestroy(new NetworkReader(payload));
                 return;
             }
+            if (msgType == MsgType.SyncList)
+            {
+                SyncLists.Apply(ClientScene.objects, payload);
+                return;
+            }
             NetworkConnection.InvokeHandler(handlers, msgType, conn, payload);
         }
 

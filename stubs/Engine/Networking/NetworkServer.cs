@@ -116,6 +116,14 @@ namespace UnityEngine.Networking
                 SetClientReady(conn);
                 return;
             }
+            if (msgType == MsgType.SyncList)
+            {
+                if (SyncLists.Apply(spawned, payload))
+                {
+                    SendToRemotes(msgType, payload, conn);
+                }
+                return;
+            }
             NetworkConnection.InvokeHandler(handlers, msgType, conn, payload);
         }
 
@@ -252,6 +260,7 @@ namespace UnityEngine.Networking
                 owner.ownedObjects.Add(identity);
             }
             spawned[identity.netId] = identity;
+            SyncLists.Of(identity);
             foreach (NetworkBehaviour behaviour in identity.GetComponents<NetworkBehaviour>())
             {
                 behaviour.OnStartServer();
@@ -297,6 +306,23 @@ namespace UnityEngine.Networking
             msg.isLocalPlayer = identity.isPlayer && identity.owner == conn;
             msg.hasAuthority = identity.owner == conn;
             conn.Send(MsgType.ObjectSpawn, msg);
+            List<ISyncList> lists = SyncLists.Of(identity);
+            for (int i = 0; i < lists.Count; i++)
+            {
+                conn.SendBytes(MsgType.SyncList, SyncLists.Message(identity, i, lists[i]));
+            }
+        }
+
+        // To every ready client of another process but one.
+        internal static void SendToRemotes(short msgType, byte[] payload, NetworkConnection except)
+        {
+            foreach (NetworkConnection conn in slots)
+            {
+                if (conn != null && conn != except && conn.isReady && conn.peer == null && !conn.closed)
+                {
+                    conn.SendBytes(msgType, payload);
+                }
+            }
         }
 
         static void DestroyObject(NetworkIdentity identity)

@@ -1,11 +1,22 @@
-// Stand-in for UNet's SyncList<T> and SyncListStruct<T>. There is no weaver and no wire sync: the list is
-// local to its object; Insert and Clear call Callback on this list. SerializeItem/DeserializeItem are public
-// (GeneratedNetworkCode calls them) and SyncListStruct's write and read nothing.
+// Stand-in for UNet's SyncList<T> and SyncListStruct<T>. Insert and Clear call Callback on this list. There is no
+// weaver: when its object is spawned the list is bound to it (SyncLists below) and a change made in any process goes
+// to the server, which takes it and hands it to the other clients; there the list is replaced and Callback runs (not
+// before the object's Start: until then it is the spawn state, as UNet's). SyncListStruct writes an item's public
+// fields in order, as the weaver's code does (ints packed).
+using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine.Networking
 {
-    public abstract class SyncList<T>
+    internal interface ISyncList
+    {
+        NetworkBehaviour Owner { get; set; }
+        void Write(NetworkWriter writer);
+        void Read(NetworkReader reader, bool notify);
+    }
+
+    public abstract class SyncList<T> : ISyncList
     {
         public delegate void SyncListChanged(Operation op, int itemIndex);
 
@@ -56,12 +67,37 @@ namespace UnityEngine.Networking
 
         public abstract T DeserializeItem(NetworkReader reader);
 
+        NetworkBehaviour ISyncList.Owner { get; set; }
+
+        void ISyncList.Write(NetworkWriter writer)
+        {
+            writer.Write((ushort)items.Count);
+            foreach (T item in items)
+            {
+                SerializeItem(writer, item);
+            }
+        }
+
+        void ISyncList.Read(NetworkReader reader, bool notify)
+        {
+            items.Clear();
+            for (int i = reader.ReadUInt16(); i > 0; i--)
+            {
+                items.Add(DeserializeItem(reader));
+            }
+            if (notify && Callback != null)
+            {
+                Callback(items.Count > 0 ? Operation.OP_INSERT : Operation.OP_CLEAR, 0);
+            }
+        }
+
         void Changed(Operation op, int itemIndex)
         {
             if (Callback != null)
             {
                 Callback(op, itemIndex);
             }
+            SyncLists.Send(this);
         }
     }
 
@@ -74,11 +110,94 @@ namespace UnityEngine.Networking
 
         public override void SerializeItem(NetworkWriter writer, T item)
         {
+            foreach (FieldInfo f in typeof(T).GetFields())
+            {
+                object v = f.GetValue(item);
+                if (v is string) writer.Write((string)v);
+                else if (v is int) writer.WritePackedUInt32((uint)(int)v);
+                else if (v is float) writer.Write((float)v);
+                else writer.Write((bool)v);
+            }
         }
 
         public override T DeserializeItem(NetworkReader reader)
         {
-            return new T();
+            object item = new T();
+            foreach (FieldInfo f in typeof(T).GetFields())
+            {
+                Type t = f.FieldType;
+                f.SetValue(item, t == typeof(string) ? reader.ReadString() : t == typeof(int) ? (int)reader.ReadPackedUInt32()
+                    : t == typeof(float) ? reader.ReadSingle() : (object)reader.ReadBoolean());
+            }
+            return (T)item;
+        }
+    }
+
+    // The sync lists of a spawned object's behaviours, found by their fields (the weaver's part), and their messages:
+    // [netId][list index][the list].
+    internal static class SyncLists
+    {
+        internal static List<ISyncList> Of(NetworkIdentity identity)
+        {
+            List<ISyncList> lists = new List<ISyncList>();
+            foreach (NetworkBehaviour b in identity.GetComponents<NetworkBehaviour>())
+            {
+                for (Type t = b.GetType(); t != typeof(NetworkBehaviour); t = t.BaseType)
+                {
+                    foreach (FieldInfo f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                    {
+                        ISyncList list = f.GetValue(b) as ISyncList;
+                        if (list != null)
+                        {
+                            list.Owner = b;
+                            lists.Add(list);
+                        }
+                    }
+                }
+            }
+            return lists;
+        }
+
+        internal static byte[] Message(NetworkIdentity identity, int index, ISyncList list)
+        {
+            NetworkWriter writer = new NetworkWriter();
+            writer.WritePackedUInt32(identity.netId.Value);
+            writer.WritePackedUInt32((uint)index);
+            list.Write(writer);
+            return writer.ToArray();
+        }
+
+        internal static void Send(ISyncList list)
+        {
+            if (list.Owner == null || !list.Owner)
+            {
+                return;
+            }
+            NetworkIdentity identity = list.Owner.GetComponent<NetworkIdentity>();
+            byte[] msg = Message(identity, Of(identity).IndexOf(list), list);
+            if (NetworkServer.active)
+            {
+                NetworkServer.SendToRemotes(MsgType.SyncList, msg, null);
+            }
+            else if (ClientScene.readyConnection != null && !ClientScene.readyConnection.closed)
+            {
+                ClientScene.readyConnection.SendBytes(MsgType.SyncList, msg);
+            }
+        }
+
+        // Replaces the named list of one of these objects; false if there is no such object.
+        internal static bool Apply(Dictionary<NetworkInstanceId, NetworkIdentity> objects, byte[] payload)
+        {
+            NetworkReader reader = new NetworkReader(payload);
+            NetworkIdentity identity;
+            if (!objects.TryGetValue(new NetworkInstanceId(reader.ReadPackedUInt32()), out identity) || !identity)
+            {
+                return false;
+            }
+            List<ISyncList> lists = Of(identity);
+            ISyncList list = lists[(int)reader.ReadPackedUInt32()];
+            list.Read(reader, list.Owner.started);
+            return true;
         }
     }
 }

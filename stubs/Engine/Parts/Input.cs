@@ -29,11 +29,12 @@ namespace UnityEngine
         // Host requests wait here and become the state of the next frame when it begins (EngineHost.FrameStep).
         static readonly object gate = new object();
         static readonly HashSet<KeyCode> pendingKeys = new HashSet<KeyCode>();
-        static readonly Queue<KeyValuePair<bool, Vector3>> pendingMouse = new Queue<KeyValuePair<bool, Vector3>>();
+        static readonly Queue<KeyValuePair<int, Vector3>> pendingMouse = new Queue<KeyValuePair<int, Vector3>>();
         static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> keysUp = new HashSet<KeyCode>();
         static readonly List<Touch> touches = new List<Touch>();
         static bool mouseHeld, mouseDown, mouseUp;
+        static int mouseButton;
         static Vector3 lastMousePos;
 
         static Input()
@@ -51,9 +52,9 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return keysUp.Contains(key); }
 
-        public static bool GetMouseButton(int button) { return button == 0 && mouseHeld; }
-        public static bool GetMouseButtonDown(int button) { return button == 0 && mouseDown; }
-        public static bool GetMouseButtonUp(int button) { return button == 0 && mouseUp; }
+        public static bool GetMouseButton(int button) { return button == mouseButton && mouseHeld; }
+        public static bool GetMouseButtonDown(int button) { return button == mouseButton && mouseDown; }
+        public static bool GetMouseButtonUp(int button) { return button == mouseButton && mouseUp; }
 
         // "Mouse X"/"Mouse Y": the pointer's movement this frame, 0.1 per pixel as in Unity; other axes have no device.
         public static float GetAxis(string axisName)
@@ -69,13 +70,14 @@ namespace UnityEngine
             lock (gate) pendingKeys.Add(key);
         }
 
-        // Host hook: a tap at a screen point: mouse button 0 and touch 0 go down next frame, up the frame after.
-        public static void Click(Vector3 screenPos)
+        // Host hook: a click at a screen point: the mouse button (0 left, 1 right; a left click is also touch 0) goes down
+        // next frame, up the frame after.
+        public static void Click(Vector3 screenPos, int button = 0)
         {
             lock (gate)
             {
-                pendingMouse.Enqueue(new KeyValuePair<bool, Vector3>(true, screenPos));
-                pendingMouse.Enqueue(new KeyValuePair<bool, Vector3>(false, screenPos));
+                pendingMouse.Enqueue(new KeyValuePair<int, Vector3>(button + 1, screenPos));
+                pendingMouse.Enqueue(new KeyValuePair<int, Vector3>(-button - 1, screenPos));
             }
         }
 
@@ -97,10 +99,11 @@ namespace UnityEngine
                 {
                     var step = pendingMouse.Dequeue();
                     mousePosition = step.Value;
-                    mouseDown = step.Key;
-                    mouseUp = !step.Key;
-                    mouseHeld = step.Key;
-                    touches.Add(new Touch { position = step.Value, phase = step.Key ? TouchPhase.Began : TouchPhase.Ended });
+                    mouseButton = System.Math.Abs(step.Key) - 1;
+                    mouseDown = step.Key > 0;
+                    mouseUp = !mouseDown;
+                    mouseHeld = mouseDown;
+                    if (mouseButton == 0) touches.Add(new Touch { position = step.Value, phase = mouseDown ? TouchPhase.Began : TouchPhase.Ended });
                 }
             }
         }
