@@ -77,3 +77,20 @@ public class ActorTestTests
         }
     }
 }
+public class ActorTestScratch
+{
+    [Fact]
+    public void Ghost()
+    {
+        var m = typeof(ActorTestTests).GetMethod("Fight", BindingFlags.NonPublic | BindingFlags.Static);
+        var f = (MyActor[])m.Invoke(null, new object[] { "1001", "1003" });
+        Host.Do("set ActorTest skillId 2018", "press ActorTest Attack", "wait 3");
+        Console.WriteLine("buffs " + string.Join(",", ((System.Collections.IList)typeof(SolreTor.Actor).GetField("buffs", BindingFlags.NonPublic|BindingFlags.Instance).GetValue(f[0])).Cast<object>()));
+        Host.Do("press ActorTest Exit", "wait 0.5", "screen");
+        Console.WriteLine(Host.Screen());
+        f = (MyActor[])m.Invoke(null, new object[] { "1001", "1003" });
+        Host.Do("set ActorTest skillId 2001", "press ActorTest Attack", "wait 3");
+        Console.WriteLine(Host.Screen());
+        Host.Do("press ActorTest Exit");
+    }
+}

@@ -54,10 +54,18 @@ namespace SolreTor
         }
 
         /// <summary>
-        /// Buffs are not finished here (their OnFinish heals and sends UI events while the scene is torn down).
+        /// Forever buffs end with the actor (Buff_2018 listens to round ends until it ends); the others are not finished
+        /// here (their OnFinish heals and sends UI events while the scene is torn down).
         /// </summary>
         protected virtual void OnDestroy()
         {
+            foreach (Buff buff in buffs.ToArray())
+            {
+                if (buff.wayOfLife == Buff.WayOfLife.Forever)
+                {
+                    RemoveBuff(buff);
+                }
+            }
         }
 
         void Update()
