@@ -32,7 +32,7 @@ namespace Example
             EngineHost.RunUntil(() => Time.time >= end || EngineHost.QuitRequested, 600);
         }
 
-        // One line of input: press, type, set (an inspector string field), key, click, card, scan, wait, screen, quit.
+        // One line of input: press, type, set (an inspector field), key, click, card, scan, wait, screen, quit.
         public static void Do(string line)
         {
             var w = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
@@ -41,7 +41,7 @@ namespace Example
             {
                 case "press": Press(w[1], w[2], w.Skip(3).ToArray()); break;
                 case "type": ((InputField)Field(w[1], w[2])).text = string.Join(" ", w.Skip(3)); break;
-                case "set": Live(w[1]).GetType().GetField(w[2]).SetValue(Live(w[1]), w[3]); break;
+                case "set": Set(Live(w[1]), w[2], w[3]); break;
                 case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1])); break;
                 case "click": Input.Click(new Vector3(float.Parse(w[1]), float.Parse(w[2]), 0f), w.Length > 3 ? int.Parse(w[3]) : 0); break;
                 case "card": Card(w[1], w[2], w.Skip(3).Select(float.Parse).ToArray()); break;
@@ -67,6 +67,13 @@ namespace Example
             var c = Live(type);
             var m = c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).First(x => x.Name == method && x.GetParameters().Length == args.Length);
             m.Invoke(c, m.GetParameters().Select((p, i) => Convert.ChangeType(args[i], p.ParameterType)).ToArray());
+        }
+
+        // A public field set as in the inspector (the dev scene's actor and skill ids, the network port).
+        static void Set(Component c, string field, string value)
+        {
+            var f = c.GetType().GetField(field);
+            f.SetValue(c, Convert.ChangeType(value, f.FieldType));
         }
 
         static object Field(string type, string field)
