@@ -1,5 +1,5 @@
 // Stand-in for UNet's NetworkServer: a TCP listener on all interfaces, connections by id (the host's local
-// client is id 0), handlers run on the main thread, and spawning of networked objects.
+// client is id 0), handlers run on the main thread, and spawning of networked objects (their sync lists go along).
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -309,7 +309,10 @@ namespace UnityEngine.Networking
             List<ISyncList> lists = SyncLists.Of(identity);
             for (int i = 0; i < lists.Count; i++)
             {
-                conn.SendBytes(MsgType.SyncList, SyncLists.Message(identity, i, lists[i]));
+                if (lists[i].Count > 0)
+                {
+                    conn.SendBytes(MsgType.SyncList, SyncLists.Message(identity, i, lists[i]));
+                }
             }
         }
 

@@ -12,6 +12,7 @@ namespace UnityEngine.Networking
     internal interface ISyncList
     {
         NetworkBehaviour Owner { get; set; }
+        int Count { get; }
         void Write(NetworkWriter writer);
         void Read(NetworkReader reader, bool notify);
     }
