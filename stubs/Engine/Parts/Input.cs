@@ -71,7 +71,7 @@ namespace UnityEngine
         }
 
         // Host hook: a click at a screen point: the mouse button (0 left, 1 right; a left click is also touch 0) goes down
-        // next frame, up the frame after.
+        // next frame, up the frame after (queued as button + 1 for down, its negative for up).
         public static void Click(Vector3 screenPos, int button = 0)
         {
             lock (gate)
