@@ -170,7 +170,7 @@ namespace UnityEngine.Networking
 
         internal static void Send(ISyncList list)
         {
-            if (list.Owner == null || !list.Owner)
+            if (!list.Owner)
             {
                 return;
             }
