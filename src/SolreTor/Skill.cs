@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace SolreTor
 {
-    public abstract class Skill
+    public abstract class Skill : ObjectUser
     {
         public enum Type
         {
@@ -156,21 +156,6 @@ namespace SolreTor
             {
                 ClientSpawnEffect(effectIndex, shootDirection, targetNetIds, hurtData);
             }
-        }
-
-        protected static T Instantiate<T>(T original) where T : Object
-        {
-            return Object.Instantiate(original);
-        }
-
-        protected static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            return Object.Instantiate(original, position, rotation);
-        }
-
-        protected static void Destroy(Object obj, float t = 0f)
-        {
-            Object.Destroy(obj, t);
         }
     }
 }
