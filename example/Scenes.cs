@@ -11,6 +11,21 @@ namespace Example
 {
     public static class Scenes
     {
+        // The battle scenes' objects: HUD before BattleManager (its OnEnable needs BattleUIManager awake), the board target
+        // with PlayerControl, its effect transforms, hit boxes and card targets (named by card id).
+        const string PC = "Board/PlayerControl/";
+        static readonly string[] Battle = new[] { "ARCamera: Camera Vuforia.VuforiaBehaviour", "Canvas: Canvas CanvasScaler",
+            "Canvas/BattleUI: BattleUIManager", "Canvas/Sent: UI_sent", "Canvas/Setup: UI_BattleSetup",
+            "Battle: BattleManager", "Battle/_debugCanvas_Obj: UI_DebugManager",
+            "Board: Vuforia.ImageTargetBehaviour MapTrackableEventHandler", PC + "_VirtualButton: Vuforia.VirtualButtonBehaviour" }
+            .Concat(new[] { "_sceneControlTransform", "_actorControlTransform", "_sureControlTransform", "_skillControlTransform", "_DiscardControlTransform" }
+                .Select(t => PC + t + "/Effect: ParticleSystem"))
+            .Concat(new[] { "Scene", "Actor", "Sure", "Skill", "Discard" }.Select(b => PC + b + "Box: BoxCollider " + b + "HitBoxCollider"))
+            .Concat(new[] { PC + "_sceneImageTargets_Obj/0: Vuforia.ImageTargetBehaviour ScenesTrackableEventHandler" })
+            .Concat(new[] { "1001", "1003" }.Select(id => PC + "_actorImageTargets_Obj/" + id + ": Vuforia.ImageTargetBehaviour ActorTrackableEventHandler"))
+            .Concat(Enumerable.Range(2001, 6).Select(id => PC + "_skillImageTargets_Obj/" + id + ": Vuforia.ImageTargetBehaviour SkillCardTrackableEventHandler"))
+            .ToArray();
+
         // scene -> "path under the scene: components"; reference fields are wired to the scene's own object of that type.
         public static readonly Dictionary<string, string[]> Table = new Dictionary<string, string[]>
         {
@@ -25,6 +40,8 @@ namespace Example
                 "Show: UI_ShowManager", "Target1001: Vuforia.ImageTargetBehaviour TrackableListener",
                 "Target1003: Vuforia.ImageTargetBehaviour TrackableListener", "CloudReco: Vuforia.CloudRecoBehaviour MyCloudRecoEventHandler" } },
             { "ActorTest", new[] { "Canvas: Canvas CanvasScaler", "ActorTest: ActorTest", "ActorHolder:" } },
+            { "BattleOnline_AR", Battle },
+            { "BattleOnline_MR", Battle.Concat(new[] { "ARCamera: Vuforia.DigitalEyewearBehaviour EyewearSwitcher EyewearSwitcherPortraint" }).ToArray() },
         };
 
         public static void Build(string scene)
@@ -41,7 +58,48 @@ namespace Example
                     made.Add(go.AddComponent(Find(name)));
             }
             foreach (var c in made) Wire(c, made);
+            if (scene.StartsWith("BattleOnline")) Board(made);
+            Prefabs();
             foreach (var go in roots) { EngineHost.MakeBlank(go); go.SetActive(true); }
+        }
+
+        // The board's art: camera above it, hit boxes flat on it on their layers, card targets knowing their card id.
+        static void Board(List<Component> made)
+        {
+            made.OfType<Vuforia.VuforiaBehaviour>().First().transform.position = new Vector3(0f, 3f, -2f);
+            var boxes = new Dictionary<Type, string> { { typeof(SceneHitBoxCollider), "SCENEFIELD 0 0.6" },
+                { typeof(ActorHitBoxCollider), "ACTORFIELD 0 0" }, { typeof(SureHitBoxCollider), "SUREFIELD 0.4 0" },
+                { typeof(SkillHitBoxCollider), "SKILLFIELD -0.4 0" }, { typeof(DiscardHitBoxCollider), "DISCARDFIELD -0.4 -0.4" } };
+            foreach (var h in made.OfType<HitBoxCollider>())
+            {
+                var b = boxes[h.GetType()].Split(' ');
+                h.gameObject.layer = LayerMask.NameToLayer(b[0]);
+                h.transform.localPosition = new Vector3(float.Parse(b[1]), 0f, float.Parse(b[2]));
+                h.transform.localScale = new Vector3(0.3f, 0.02f, 0.3f);
+            }
+            foreach (var a in made.OfType<ActorTrackableEventHandler>()) a._cardId = int.Parse(a.name);
+            foreach (var k in made.OfType<SkillCardTrackableEventHandler>()) k._cardID = int.Parse(k.name);
+        }
+
+        // The fighters' prefabs as made for the code: networked MyActor, a box for bullets to hit, 7 skill configs
+        // (0 attack, 1-4 skills, 5 chant, 6 flash) of 3 blank effects each.
+        static void Prefabs()
+        {
+            foreach (var p in Resources.LoadAll<GameObject>("Prefabs/Battle/Actor"))
+            {
+                if (p.GetComponent<Room.MyActor>() != null) continue;
+                p.AddComponent<UnityEngine.Networking.NetworkIdentity>();
+                p.AddComponent<Room.MyActor>();
+                p.AddComponent<SyncTransform>();
+                p.AddComponent<BoxCollider>();
+                var names = new[] { "attack", "skill1", "skill2", "skill3", "skill4", "chant", "flash" };
+                p.GetComponent<SolreTor.ActorCombat>().skillConfigs = names.Select(n => new SolreTor.ActorCombat.SkillConfig
+                {
+                    animName = n,
+                    effects = Enumerable.Range(0, 3).Select(i => new SolreTor.ActorCombat.Effect
+                        { particle = Resources.Load<GameObject>("Effects/" + n + i), lifeTime = 1f, flySpeed = 10f }).ToList()
+                }).ToList();
+            }
         }
 
         static GameObject Path(string path, List<GameObject> roots)
@@ -77,6 +135,9 @@ namespace Example
         {
             foreach (var f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
             {
+                var named = c.transform.Find(f.Name);
+                if (named != null && f.FieldType == typeof(GameObject)) f.SetValue(c, named.gameObject);
+                else if (named != null && typeof(Component).IsAssignableFrom(f.FieldType)) f.SetValue(c, named.GetComponents<Component>().FirstOrDefault(f.FieldType.IsInstanceOfType));
                 if (!typeof(Component).IsAssignableFrom(f.FieldType) || f.GetValue(c) as Object) continue;
                 var own = made.FirstOrDefault(m => m != c && f.FieldType.IsInstanceOfType(m));
                 if (own != null) f.SetValue(c, own);

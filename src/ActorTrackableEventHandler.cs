@@ -36,7 +36,7 @@ public class ActorTrackableEventHandler : CommonTrackableEventHandler
             Vector3 direction = _mTrackableBehaviour.transform.position - _VuforiaBehaviour.transform.position;
             Debug.DrawRay(_VuforiaBehaviour.transform.position, direction, Color.green);
             RaycastHit hit;
-            if (Physics.Raycast(_VuforiaBehaviour.transform.position, direction, out hit, LayerMask.NameToLayer(_checkLayerName)))
+            if (Physics.Raycast(_VuforiaBehaviour.transform.position, direction, out hit, float.PositiveInfinity, 1 << LayerMask.NameToLayer(_checkLayerName)))
             {
                 CheckRaycast(hit.collider);
             }

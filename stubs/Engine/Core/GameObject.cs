@@ -26,6 +26,9 @@ namespace UnityEngine
 
         public Transform transform { get { return m_Transform; } }
 
+        // The object's layer (0-31), tested by a ray's layer mask.
+        public int layer { get; set; }
+
         public bool activeSelf { get { return m_Active; } }
 
         public bool activeInHierarchy

@@ -85,8 +85,14 @@ namespace UnityEngine
             return list;
         }
 
-        // Nearest hit along the ray within maxDistance, on every enabled box of an active object (a ray starting inside a box does not hit it).
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance)
+        {
+            return Raycast(origin, direction, out hitInfo, maxDistance, ~0);
+        }
+
+        // Nearest hit along the ray within maxDistance, on every enabled box of an active object whose layer is in
+        // layerMask (a ray starting inside a box does not hit it).
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
             hitInfo = new RaycastHit();
             Vector3 d = direction.normalized;
@@ -94,6 +100,7 @@ namespace UnityEngine
             bool found = false;
             foreach (var box in LiveBoxes())
             {
+                if ((layerMask & (1 << box.gameObject.layer)) == 0) continue;
                 Vector3 c; Vector3[] axes;
                 box.WorldBox(out c, out axes);
                 float tMin = float.NegativeInfinity, tMax = float.PositiveInfinity;
