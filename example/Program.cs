@@ -44,10 +44,11 @@ namespace Example
                 case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1])); break;
                 case "card": Card(w[1], w[2], w.Skip(3).Select(float.Parse).ToArray()); break;
                 case "scan": CameraQRCodeScanner.HandCode(string.Join(" ", w.Skip(1))); break;
+                case "call": Call(w[1], w[2], w.Skip(3).ToArray()); break;
                 case "wait": Settle(float.Parse(w[1])); break;
                 case "screen": Console.Write(Screen()); break;
                 case "quit": Application.Quit(); break;
-                default: Console.WriteLine("? press|type|key|card|scan|wait|screen|quit"); break;
+                default: Console.WriteLine("? press|type|key|card|scan|call|wait|screen|quit"); break;
             }
         }
 
@@ -65,6 +66,29 @@ namespace Example
             var c = Live(type);
             var m = c.GetType().GetMethods().First(x => x.Name == method && x.GetParameters().Length == args.Length);
             m.Invoke(c, m.GetParameters().Select((p, i) => Convert.ChangeType(args[i], p.ParameterType)).ToArray());
+        }
+
+        // A game method reached by a member path from a type (its statics) or its live component, e.g.
+        // "call Global Instance.currRoom.battleClient.SendReady": for tests, the state behind the card-activation check.
+        static void Call(string type, string path, string[] args)
+        {
+            const BindingFlags all = BindingFlags.Static | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            var t = Scenes.Find(type);
+            object o = null;
+            var parts = path.Split('.');
+            foreach (var name in parts.Take(parts.Length - 1))
+            {
+                var f = t.GetField(name, all);
+                var p = t.GetProperty(name, all);
+                bool isStatic = f != null ? f.IsStatic : p.GetGetMethod(true).IsStatic;
+                if (!isStatic && o == null) o = Live(type);
+                o = f != null ? f.GetValue(isStatic ? null : o) : p.GetValue(isStatic ? null : o, null);
+                t = o.GetType();
+            }
+            var m = t.GetMethods(all).First(x => x.Name == parts.Last() && x.GetParameters().Length == args.Length);
+            if (!m.IsStatic && o == null) o = Live(type);
+            try { m.Invoke(m.IsStatic ? null : o, m.GetParameters().Select((q, i) => Convert.ChangeType(args[i], q.ParameterType)).ToArray()); }
+            catch (TargetInvocationException e) { throw e.InnerException; }
         }
 
         static object Field(string type, string field)

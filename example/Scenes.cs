@@ -15,9 +15,13 @@ namespace Example
         // with PlayerControl, its effect transforms, hit boxes and card targets (named by card id).
         const string PC = "Board/PlayerControl/";
         static readonly string[] Battle = new[] { "ARCamera: Camera Vuforia.VuforiaBehaviour", "Canvas: Canvas CanvasScaler",
-            "Canvas/BattleUI: BattleUIManager", "Canvas/Sent: UI_sent", "Canvas/Setup: UI_BattleSetup",
+            "Canvas/BattleUI: BattleUIManager", "Canvas/BattleUI/_vitory_obj: UI_BattleVictory", "Canvas/BattleUI/_defeat_obj:",
+            "Canvas/Sent: UI_sent", "Canvas/Sent/_zheng_obj:", "Canvas/Sent/_fan_obj:", "Canvas/Setup: UI_BattleSetup", "Canvas/Setup/_setup_obj:",
             "Battle: BattleManager", "Battle/_debugCanvas_Obj: UI_DebugManager",
-            "Board: Vuforia.ImageTargetBehaviour MapTrackableEventHandler", PC + "_VirtualButton: Vuforia.VirtualButtonBehaviour" }
+            "Board: Vuforia.ImageTargetBehaviour MapTrackableEventHandler", "Board/PlayerControl: PlayerControl", PC + "_VirtualButton: Vuforia.VirtualButtonBehaviour" }
+            .Concat(new[] { "_ui_myPlayer", "_ui_oppoPlayer" }.SelectMany(p => new[] { "Canvas/BattleUI/" + p + ": UI_playerBattleInfo",
+                "Canvas/BattleUI/" + p + "/_uiCardCountControl: UI_CardCountControl" }.Concat(Enumerable.Range(1, 5)
+                .Select(i => "Canvas/BattleUI/" + p + "/_uiCardCountControl/" + i + ": UI_CardCountItem"))))
             .Concat(new[] { "_sceneControlTransform", "_actorControlTransform", "_sureControlTransform", "_skillControlTransform", "_DiscardControlTransform" }
                 .Select(t => PC + t + "/Effect: ParticleSystem"))
             .Concat(new[] { "Scene", "Actor", "Sure", "Skill", "Discard" }.Select(b => PC + b + "Box: BoxCollider " + b + "HitBoxCollider"))
@@ -79,15 +83,20 @@ namespace Example
             }
             foreach (var a in made.OfType<ActorTrackableEventHandler>()) a._cardId = int.Parse(a.name);
             foreach (var k in made.OfType<SkillCardTrackableEventHandler>()) k._cardID = int.Parse(k.name);
+            foreach (var c in made.OfType<UI_CardCountControl>()) c.CardCountList = made.OfType<UI_CardCountItem>().Where(i => i.transform.parent == c.transform).ToList();
+            // Panels shown later: the coin's faces, the result panels, the settings panel.
+            var ui = made.OfType<BattleUIManager>().First();
+            var sent = made.OfType<UI_sent>().First();
+            foreach (var go in new[] { ui._vitory_obj, ui._defeat_obj, sent._zheng_obj, sent._fan_obj, made.OfType<UI_BattleSetup>().First()._setup_obj }) go.SetActive(false);
         }
 
         // The fighters' prefabs as made for the code: networked MyActor, a box for bullets to hit, 7 skill configs
-        // (0 attack, 1-4 skills, 5 chant, 6 flash) of 3 blank effects each.
+        // (0 attack, 1-4 skills, 5 chant, 6 flash) of 3 blank effects each (free prefabs; the flash one mounted on the fighter).
         static void Prefabs()
         {
             foreach (var p in Resources.LoadAll<GameObject>("Prefabs/Battle/Actor"))
             {
-                if (p.GetComponent<Room.MyActor>() != null) continue;
+                if (p.transform.GetComponents<Room.MyActor>().Length > 0) continue;
                 p.AddComponent<UnityEngine.Networking.NetworkIdentity>();
                 p.AddComponent<Room.MyActor>();
                 p.AddComponent<SyncTransform>();
@@ -97,7 +106,7 @@ namespace Example
                 {
                     animName = n,
                     effects = Enumerable.Range(0, 3).Select(i => new SolreTor.ActorCombat.Effect
-                        { particle = Resources.Load<GameObject>("Effects/" + n + i), lifeTime = 1f, flySpeed = 10f }).ToList()
+                        { particle = n == "flash" ? p.transform.Find("flash").gameObject : Resources.Load<GameObject>("Effects/" + n + i), lifeTime = 1f, flySpeed = 10f }).ToList()
                 }).ToList();
             }
         }

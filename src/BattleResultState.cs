@@ -40,7 +40,7 @@ public class BattleResultState : BattleBase
         BattleFightData.GetBattleFightDataManager.IsOver = true;
         if (BattleManager.GetBattleManager.IsWin)
         {
-            BattleUIManager.GetBattleUiManager.SetVitory(point, exp);
+            BattleUIManager.GetBattleUiManager.SetVitory(exp, point);
         }
         else
         {

@@ -394,9 +394,7 @@ public class PlayerControl : MonoBehaviour
     public void StopCheckSkillStatus()
     {
         SkillCardTrackableEventHandler[] arry;
-        // Searches the hero-target container for skill handlers, unlike
-        // StartCheckSkillTrackerStatus, which uses the skill-target container.
-        arry = _actorImageTargets_Obj.transform.GetComponentsInChildren<SkillCardTrackableEventHandler>();
+        arry = _skillImageTargets_Obj.transform.GetComponentsInChildren<SkillCardTrackableEventHandler>();
         for (int i = 0; i < arry.Length; ++i)
         {
             arry[i]._positionCheck = false;

@@ -17,8 +17,8 @@ public class UI_BattleVictory : MonoBehaviour
         _lv_tx.text = "LV." + Account.AccountManager.Instance.Level;
         _addExp_tx.text ="+"+addExp;
         _addPoint_tx.text ="+" +addPoint;
-        // Fill is current EXP over the EXP needed at this level, e.g. 30 of 120 gives 0.25.
-        float _fillrate = (float)Account.AccountManager.Instance.EXP / Formula.NeedExpToUpgrade(Account.AccountManager.Instance.Level);
+        // Fill is progress within the current level, as in the lobby: level 3 with 200 EXP gives (200-150)/150.
+        float _fillrate = (float)(Account.AccountManager.Instance.EXP - Formula.LevelToExp(Account.AccountManager.Instance.Level)) / Formula.NeedExpToUpgrade(Account.AccountManager.Instance.Level + 1);
         _lv_img.fillAmount = _fillrate;
     }
 }

@@ -9,6 +9,7 @@ namespace UnityEngine
     {
         static readonly Dictionary<string, Object> s_Cache = new Dictionary<string, Object>();
         static readonly string[] s_TextExts = { ".json", ".txt", ".bytes", ".xml", ".csv" };
+        static readonly string[] s_AudioExts = { ".mp3", ".wav", ".ogg" };
         static string s_Root;
 
         internal static void Reset() { s_Cache.Clear(); s_Root = null; }
@@ -68,6 +69,9 @@ namespace UnityEngine
             if (file != null && Array.IndexOf(s_TextExts, Path.GetExtension(file).ToLowerInvariant()) >= 0 && type.IsAssignableFrom(typeof(TextAsset)))
                 return new TextAsset(File.ReadAllText(file)) { name = name };
             if (type == typeof(TextAsset)) return null;
+            // A sound file loaded without a type is the clip itself.
+            if (file != null && type == typeof(Object) && Array.IndexOf(s_AudioExts, Path.GetExtension(file).ToLowerInvariant()) >= 0)
+                return Placeholder.Asset(typeof(AudioClip), name);
             if (type == typeof(Object) || type == typeof(GameObject)) return Placeholder.Make(name, false, 0);
             if (typeof(Component).IsAssignableFrom(type)) return Placeholder.Make(name, false, 0).FindOrGrow(type);
             return Placeholder.Asset(type, name);
