@@ -45,7 +45,8 @@ namespace Example
                 "Target1003: Vuforia.ImageTargetBehaviour TrackableListener", "CloudReco: Vuforia.CloudRecoBehaviour MyCloudRecoEventHandler" } },
             { "ActorTest", new[] { "Canvas: Canvas CanvasScaler", "ActorTest: ActorTest", "ActorHolder:" } },
             { "BattleOnline_AR", Battle },
-            { "BattleOnline_MR", Battle.Concat(new[] { "ARCamera: Vuforia.DigitalEyewearBehaviour EyewearSwitcher EyewearSwitcherPortraint" }).ToArray() },
+            { "BattleOnline_MR", Battle.Concat(new[] { "ARCamera: Vuforia.DigitalEyewearBehaviour EyewearSwitcher EyewearSwitcherPortraint",
+                "ARCamera/sightBeadL:", "ARCamera/sightBeadR:", "ARCamera/StereoCameraRight: Camera" }).ToArray() },
         };
 
         public static void Build(string scene)
@@ -84,10 +85,11 @@ namespace Example
             foreach (var a in made.OfType<ActorTrackableEventHandler>()) a._cardId = int.Parse(a.name);
             foreach (var k in made.OfType<SkillCardTrackableEventHandler>()) k._cardID = int.Parse(k.name);
             foreach (var c in made.OfType<UI_CardCountControl>()) c.CardCountList = made.OfType<UI_CardCountItem>().Where(i => i.transform.parent == c.transform).ToList();
-            // Panels shown later: the coin's faces, the result panels, the settings panel.
+            // Shown later: the coin's faces, the result panels, the settings panel, the eyewear sight beads.
             var ui = made.OfType<BattleUIManager>().First();
             var sent = made.OfType<UI_sent>().First();
-            foreach (var go in new[] { ui._vitory_obj, ui._defeat_obj, sent._zheng_obj, sent._fan_obj, made.OfType<UI_BattleSetup>().First()._setup_obj }) go.SetActive(false);
+            foreach (var go in new[] { ui._vitory_obj, ui._defeat_obj, sent._zheng_obj, sent._fan_obj, made.OfType<UI_BattleSetup>().First()._setup_obj }
+                .Concat(made.OfType<EyewearSwitcher>().SelectMany(e => new[] { e.sightBeadL, e.sightBeadR }))) go.SetActive(false);
         }
 
         // The fighters' prefabs as made for the code: networked MyActor, a box for bullets to hit, 7 skill configs
