@@ -85,11 +85,6 @@ namespace UnityEngine
             return list;
         }
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance)
-        {
-            return Raycast(origin, direction, out hitInfo, maxDistance, ~0);
-        }
-
         // Nearest hit along the ray within maxDistance, on every enabled box of an active object whose layer is in
         // layerMask (a ray starting inside a box does not hit it).
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
