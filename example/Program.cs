@@ -65,11 +65,11 @@ namespace Example
             return c;
         }
 
-        // A button press calls the component's handler, as its Button.onClick (or an OnGUI button) would.
+        // A button press calls the component's public handler, as its Button.onClick would.
         static void Press(string type, string method, string[] args)
         {
             var c = Live(type);
-            var m = c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).First(x => x.Name == method && x.GetParameters().Length == args.Length);
+            var m = c.GetType().GetMethods().First(x => x.Name == method && x.GetParameters().Length == args.Length);
             m.Invoke(c, m.GetParameters().Select((p, i) => Convert.ChangeType(args[i], p.ParameterType)).ToArray());
         }
 

@@ -11,6 +11,25 @@ namespace Example
 {
     public static class Scenes
     {
+        // The battle scenes' objects: HUD before BattleManager (its OnEnable needs BattleUIManager awake), the board target
+        // with PlayerControl, its effect transforms, hit boxes and card targets (named by card id).
+        const string PC = "Board/PlayerControl/";
+        static readonly string[] Battle = new[] { "ARCamera: Camera Vuforia.VuforiaBehaviour", "Canvas: Canvas CanvasScaler",
+            "Canvas/BattleUI: BattleUIManager", "Canvas/BattleUI/_vitory_obj: UI_BattleVictory", "Canvas/BattleUI/_defeat_obj:",
+            "Canvas/Sent: UI_sent", "Canvas/Sent/_zheng_obj:", "Canvas/Sent/_fan_obj:", "Canvas/Setup: UI_BattleSetup", "Canvas/Setup/_setup_obj:",
+            "Battle: BattleManager", "Battle/_debugCanvas_Obj: UI_DebugManager",
+            "Board: Vuforia.ImageTargetBehaviour MapTrackableEventHandler", "Board/PlayerControl: PlayerControl", PC + "_VirtualButton: Vuforia.VirtualButtonBehaviour" }
+            .Concat(new[] { "_ui_myPlayer", "_ui_oppoPlayer" }.SelectMany(p => new[] { "Canvas/BattleUI/" + p + ": UI_playerBattleInfo",
+                "Canvas/BattleUI/" + p + "/_uiCardCountControl: UI_CardCountControl" }.Concat(Enumerable.Range(1, 5)
+                .Select(i => "Canvas/BattleUI/" + p + "/_uiCardCountControl/" + i + ": UI_CardCountItem"))))
+            .Concat(new[] { "_sceneControlTransform", "_actorControlTransform", "_sureControlTransform", "_skillControlTransform", "_DiscardControlTransform" }
+                .Select(t => PC + t + "/Effect: ParticleSystem"))
+            .Concat(new[] { "Scene", "Actor", "Sure", "Skill", "Discard" }.Select(b => PC + b + "Box: BoxCollider " + b + "HitBoxCollider"))
+            .Concat(new[] { PC + "_sceneImageTargets_Obj/0: Vuforia.ImageTargetBehaviour ScenesTrackableEventHandler" })
+            .Concat(new[] { "1001", "1003" }.Select(id => PC + "_actorImageTargets_Obj/" + id + ": Vuforia.ImageTargetBehaviour ActorTrackableEventHandler"))
+            .Concat(Enumerable.Range(2001, 6).Select(id => PC + "_skillImageTargets_Obj/" + id + ": Vuforia.ImageTargetBehaviour SkillCardTrackableEventHandler"))
+            .ToArray();
+
         // scene -> "path under the scene: components"; reference fields are wired to the scene's own object of that type.
         public static readonly Dictionary<string, string[]> Table = new Dictionary<string, string[]>
         {
@@ -29,6 +48,9 @@ namespace Example
                 "CloudReco: Vuforia.CloudRecoBehaviour MyCloudRecoEventHandler imageTargetPrefab=CloudReco/ImageTarget",
                 "CloudReco/ImageTarget: Vuforia.ImageTargetBehaviour CloudTargetResult" } },
             { "ActorTest", new[] { "Canvas: Canvas CanvasScaler", "ActorTest: ActorTest", "ActorHolder:" } },
+            { "BattleOnline_AR", Battle },
+            { "BattleOnline_MR", Battle.Concat(new[] { "ARCamera: Vuforia.DigitalEyewearBehaviour EyewearSwitcher EyewearSwitcherPortraint",
+                "ARCamera/sightBeadL:", "ARCamera/sightBeadR:", "ARCamera/StereoCameraRight: Camera" }).ToArray() },
         };
 
         public static void Build(string scene)
@@ -49,7 +71,32 @@ namespace Example
             }
             foreach (var c in made) Wire(c, made);
             foreach (var l in links) Link(l.Key, l.Value.Split('='), roots);
+            if (scene.StartsWith("BattleOnline")) Board(made);
             foreach (var go in roots) { EngineHost.MakeBlank(go); go.SetActive(true); }
+        }
+
+        // The board's art: camera above it, hit boxes flat on it on their layers, card targets knowing their card id.
+        static void Board(List<Component> made)
+        {
+            made.OfType<Vuforia.VuforiaBehaviour>().First().transform.position = new Vector3(0f, 3f, -2f);
+            var boxes = new Dictionary<Type, string> { { typeof(SceneHitBoxCollider), "SCENEFIELD 0 0.6" },
+                { typeof(ActorHitBoxCollider), "ACTORFIELD 0 0" }, { typeof(SureHitBoxCollider), "SUREFIELD 0.4 0" },
+                { typeof(SkillHitBoxCollider), "SKILLFIELD -0.4 0" }, { typeof(DiscardHitBoxCollider), "DISCARDFIELD -0.4 -0.4" } };
+            foreach (var h in made.OfType<HitBoxCollider>())
+            {
+                var b = boxes[h.GetType()].Split(' ');
+                h.gameObject.layer = LayerMask.NameToLayer(b[0]);
+                h.transform.localPosition = new Vector3(float.Parse(b[1]), 0f, float.Parse(b[2]));
+                h.transform.localScale = new Vector3(0.3f, 0.02f, 0.3f);
+            }
+            foreach (var a in made.OfType<ActorTrackableEventHandler>()) a._cardId = int.Parse(a.name);
+            foreach (var k in made.OfType<SkillCardTrackableEventHandler>()) k._cardID = int.Parse(k.name);
+            foreach (var c in made.OfType<UI_CardCountControl>()) c.CardCountList = made.OfType<UI_CardCountItem>().Where(i => i.transform.parent == c.transform).ToList();
+            // Shown later: the coin's faces, the result panels, the settings panel, the eyewear sight beads.
+            var ui = made.OfType<BattleUIManager>().First();
+            var sent = made.OfType<UI_sent>().First();
+            foreach (var go in new[] { ui._vitory_obj, ui._defeat_obj, sent._zheng_obj, sent._fan_obj, made.OfType<UI_BattleSetup>().First()._setup_obj }
+                .Concat(made.OfType<EyewearSwitcher>().SelectMany(e => new[] { e.sightBeadL, e.sightBeadR }))) go.SetActive(false);
         }
 
         // The fighter prefabs as their art is made for the code: MyActor (its properties, network, combat and state parts),
@@ -63,6 +110,7 @@ namespace Example
             foreach (var prefab in Resources.LoadAll<GameObject>("Prefabs/Battle/Actor"))
             {
                 prefab.GetComponent<Room.MyActor>();
+                prefab.GetComponent<SyncTransform>();
                 var combat = prefab.GetComponent<SolreTor.ActorCombat>();
                 if (combat.skillConfigs.Count > 0) continue;
                 prefab.GetComponent<BoxCollider>().enabled = true;
@@ -137,6 +185,9 @@ namespace Example
         {
             foreach (var f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
             {
+                var named = c.transform.Find(f.Name);
+                if (named != null && f.FieldType == typeof(GameObject)) f.SetValue(c, named.gameObject);
+                else if (named != null && typeof(Component).IsAssignableFrom(f.FieldType)) f.SetValue(c, named.GetComponents<Component>().FirstOrDefault(f.FieldType.IsInstanceOfType));
                 if (!typeof(Component).IsAssignableFrom(f.FieldType) || f.GetValue(c) as Object) continue;
                 var own = made.FirstOrDefault(m => m != c && f.FieldType.IsInstanceOfType(m));
                 if (own != null) f.SetValue(c, own);

@@ -59,7 +59,7 @@ public class ActorTestTests : IDisposable
     MyActor[] Fight(string mine = "1001", string enemy = "1003")
     {
         Host.Boot("ActorTest");
-        Host.Do("set BUNetManager port 0", "press ActorTest CreateRoom");
+        Host.Do("set BUNetManager port 0", "mouse 100 695");
         var go = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Battle/Actor/" + enemy));
         NetworkServer.AddPlayerForConnection(new NetworkConnection(), go, 0);
         Host.Do("wait 0.1");
@@ -101,7 +101,7 @@ public class ActorTestTests : IDisposable
         free.Start();
         int port = ((IPEndPoint)free.LocalEndpoint).Port;
         free.Stop();
-        Host.Do("set BUNetManager port " + port, "press ActorTest CreateRoom", "mouse 1 1 1", "wait 0.2");
+        Host.Do("set BUNetManager port " + port, "mouse 100 695", "mouse 1 1 1", "wait 0.2");
         Assert.Equal("520", Shown("local", "HP"));
         var dir = AppDomain.CurrentDomain.BaseDirectory;
         var info = new ProcessStartInfo("mono", "Example.exe ActorTest")
@@ -118,7 +118,7 @@ public class ActorTestTests : IDisposable
             joiner.BeginErrorReadLine();
             joiner.BeginOutputReadLine();
             joiner.StandardInput.WriteLine("set BUNetManager port " + port);
-            joiner.StandardInput.WriteLine("press ActorTest JoinRoom");
+            joiner.StandardInput.WriteLine("mouse 100 635");
             joiner.StandardInput.WriteLine("wait 10");
             joiner.StandardInput.WriteLine("set ActorTest actorId 1003");
             joiner.StandardInput.WriteLine("mouse 1 1 1");

@@ -37,7 +37,7 @@ public static class Host
 
     public static void Do(params string[] lines)
     {
-        foreach (var l in lines) { Example.Program.Do(l); EngineHost.Run(0.1f); }
+        foreach (var l in lines) { Behind.Do(l); EngineHost.Run(0.1f); }
     }
 
     public static bool Until(Func<bool> cond, float seconds = 10) { return EngineHost.RunUntil(cond, seconds); }

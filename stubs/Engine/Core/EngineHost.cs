@@ -137,6 +137,7 @@ namespace UnityEngine
             RunInvokes();
             RunCoroutines();
             Each(list, "LateUpdate");
+            Each(list, "OnGUI");
             foreach (var d in s_Destroys.ToArray())
                 if (d.Value <= Time.time) { s_Destroys.Remove(d); DestroyNow(d.Key); }
         }

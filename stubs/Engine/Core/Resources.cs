@@ -10,6 +10,7 @@ namespace UnityEngine
     {
         static readonly Dictionary<string, Object> s_Cache = new Dictionary<string, Object>();
         static readonly string[] s_TextExts = { ".json", ".txt", ".bytes", ".xml", ".csv" };
+        static readonly string[] s_AudioExts = { ".mp3", ".wav", ".ogg" };
         static string s_Root;
 
         internal static void Reset() { s_Cache.Clear(); s_Root = null; }
@@ -69,6 +70,9 @@ namespace UnityEngine
             if (file != null && Array.IndexOf(s_TextExts, Path.GetExtension(file).ToLowerInvariant()) >= 0 && type.IsAssignableFrom(typeof(TextAsset)))
                 return new TextAsset(File.ReadAllText(file)) { name = name };
             if (type == typeof(TextAsset)) return null;
+            // A sound file loaded without a type is the clip itself.
+            if (file != null && type == typeof(Object) && Array.IndexOf(s_AudioExts, Path.GetExtension(file).ToLowerInvariant()) >= 0)
+                return Placeholder.Asset(typeof(AudioClip), name);
             if (type == typeof(Object) || type == typeof(GameObject)) return Prefab(file, name);
             if (typeof(Component).IsAssignableFrom(type)) return Prefab(file, name).FindOrGrow(type);
             // Art the repository holds (a folder of its files) is complete: a name missing from it loads nothing.
