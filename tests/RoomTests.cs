@@ -271,8 +271,8 @@ public class RoomTests
             // c still lists the room (its frames stood still) and taps it: the host answers "room full" (103).
             c.Send("press UI.RoomItem Join");
             lan.Until(() => c.Shows(List) && !c.Shows(InRoom) && !c.Shows("阿明的房间"), "c turned away", a, b, c);
-            Assert.Contains("OnConnected", c.Log);
-            Assert.Contains("clientsCount:3 / currRoomMaxPlayerCount:2", a.Log);
+            // Logs come on their own pipe, after the screen that shows the outcome.
+            lan.Until(() => c.Log.Contains("OnConnected") && a.Log.Contains("clientsCount:3 / currRoomMaxPlayerCount:2"), "c was let in, then counted", a, c);
             Assert.Contains(Slot("actorB", "name", "小红"), a.Screen);
 
             b.Send("press UI.PanelInRoom Back");
