@@ -52,13 +52,18 @@ public class ActorTestTests : IDisposable
 
     bool finished;
 
-    public ActorTestTests() { Listen(EventNames.OnSkillFinish, p => finished = true); }
+    // Listens only after Boot, where the last test's scene goes down (the battle's clears all skill-finish listeners).
+    void Boot()
+    {
+        Host.Boot("ActorTest");
+        Listen(EventNames.OnSkillFinish, p => finished = true);
+    }
 
     // The host made; a joiner's fighter as the host holds it (no authority here, its properties synced on team 1); then
     // the host's own fighter by a right click.
     MyActor[] Fight(string mine = "1001", string enemy = "1003")
     {
-        Host.Boot("ActorTest");
+        Boot();
         Host.Do("set BUNetManager port 0", "mouse 100 695");
         var go = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Battle/Actor/" + enemy));
         NetworkServer.AddPlayerForConnection(new NetworkConnection(), go, 0);
@@ -96,7 +101,7 @@ public class ActorTestTests : IDisposable
     [Fact]
     public void HostAndJoinerFightOnLoopbackThenExit()
     {
-        Host.Boot("ActorTest");
+        Boot();
         var free = new TcpListener(IPAddress.Loopback, 0);
         free.Start();
         int port = ((IPEndPoint)free.LocalEndpoint).Port;

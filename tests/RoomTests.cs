@@ -265,7 +265,10 @@ public class RoomTests
             lan.ToRoomList();
             a.Send("press UI.SceneRoom CreateRoom");
             lan.Until(() => b.Shows("\"阿明的房间\"") && c.Shows("\"阿明的房间\""), "room listed", a, b, c);
-            b.Send("press UI.RoomItem Join");
+            // A player's frames run 0.2 s past each answer: a and b go on a second, so that c stands still, the room listed,
+            // before a counts b and announces the room full.
+            a.Send("wait 1");
+            b.Send("wait 1", "press UI.RoomItem Join");
             lan.Until(() => a.Shows(Slot("actorB", "name", "小红")), "b joined", a, b);
 
             // c still lists the room (its frames stood still) and taps it: the host answers "room full" (103).
