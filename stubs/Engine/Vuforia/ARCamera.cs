@@ -53,11 +53,6 @@ namespace Vuforia
                 return mInstance;
             }
         }
-
-        void Awake()
-        {
-            mInstance = this;
-        }
     }
 
     public class CameraDevice
@@ -144,11 +139,6 @@ namespace Vuforia
                 if (!mInstance) mInstance = FindObjectOfType<DigitalEyewearBehaviour>();
                 return mInstance;
             }
-        }
-
-        void Awake()
-        {
-            mInstance = this;
         }
     }
 }

@@ -21,9 +21,7 @@ namespace Vuforia
 
     public abstract class Tracker
     {
-        public bool IsActive { get; private set; } = true;
-        public bool Start() { IsActive = true; return true; }
-        public void Stop() { IsActive = false; }
+        public void Stop() { }
     }
 
     public class ObjectTracker : Tracker
