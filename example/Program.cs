@@ -1,7 +1,9 @@
 // The start: boots the engine stand-in on the Entry scene, runs the frame loop and turns typed lines into a player's input.
 using System;
+using System.Collections.Concurrent;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using UnityEngine.UI;
@@ -11,19 +13,34 @@ namespace Example
 {
     public static class Program
     {
+        // The game starts at Entry; only the dev scene ActorTest opens on its own, as in the editor.
         public static void Main(string[] args)
         {
             EngineHost.SceneBuilder = Scenes.Build;
-            EngineHost.Boot(args.Length > 0 ? args[0] : "Entry");
-            EngineHost.Run(0.5f);
-            string line;
-            while (!EngineHost.QuitRequested && (line = Console.ReadLine()) != null)
+            EngineHost.Boot(args.Length > 0 && args[0] == "ActorTest" ? "ActorTest" : "Entry");
+            Run(Do);
+            Console.WriteLine(EngineHost.QuitRequested ? "quit by the game" : "end of input");
+        }
+
+        // The frames keep the clock's pace, as on a device, while lines are typed; each line then has 0.2 s of play.
+        public static void Run(Action<string> input)
+        {
+            EngineHost.RealTime = true;
+            var lines = new BlockingCollection<string>();
+            new Thread(() => { string l; while ((l = Console.ReadLine()) != null) lines.Add(l); lines.CompleteAdding(); }) { IsBackground = true }.Start();
+            Settle(0.5f);
+            while (!EngineHost.QuitRequested && !lines.IsCompleted)
             {
-                try { Do(line.Trim()); }
+                string line;
+                if (!lines.TryTake(out line))
+                {
+                    EngineHost.RunUntil(() => lines.Count > 0 || lines.IsCompleted || EngineHost.QuitRequested, 600);
+                    continue;
+                }
+                try { input(line.Trim()); }
                 catch (Exception e) { Console.WriteLine("! " + e.Message); }
                 Settle(0.2f);
             }
-            Console.WriteLine(EngineHost.QuitRequested ? "quit by the game" : "end of input");
         }
 
         static void Settle(float seconds)

@@ -53,6 +53,10 @@ namespace Example
                 "ARCamera/sightBeadL:", "ARCamera/sightBeadR:", "ARCamera/StereoCameraRight: Camera" }).ToArray() },
         };
 
+        // The fighters' holder (the board's _actorControlTransform, ActorTest's ActorHolder): the enemy 1.2 ahead of mine
+        // stands 12 units away, as the skills' flash (2.5 in front of the target, 5 with none) and attack range (8) measure.
+        static readonly Vector3 FightersScale = new Vector3(10f, 10f, 10f);
+
         public static void Build(string scene)
         {
             Prefabs();
@@ -72,6 +76,7 @@ namespace Example
             foreach (var c in made) Wire(c, made);
             foreach (var l in links) Link(l.Key, l.Value.Split('='), roots);
             if (scene.StartsWith("BattleOnline")) Board(made);
+            if (scene == "ActorTest") Path("ActorHolder", roots).transform.localScale = FightersScale;
             foreach (var go in roots) { EngineHost.MakeBlank(go); go.SetActive(true); }
         }
 
@@ -89,6 +94,7 @@ namespace Example
                 h.transform.localPosition = new Vector3(float.Parse(b[1]), 0f, float.Parse(b[2]));
                 h.transform.localScale = new Vector3(0.3f, 0.02f, 0.3f);
             }
+            made.OfType<PlayerControl>().First()._actorControlTransform.localScale = FightersScale;
             foreach (var a in made.OfType<ActorTrackableEventHandler>()) a._cardId = int.Parse(a.name);
             foreach (var k in made.OfType<SkillCardTrackableEventHandler>()) k._cardID = int.Parse(k.name);
             foreach (var c in made.OfType<UI_CardCountControl>()) c.CardCountList = made.OfType<UI_CardCountItem>().Where(i => i.transform.parent == c.transform).ToList();
@@ -110,7 +116,6 @@ namespace Example
             foreach (var prefab in Resources.LoadAll<GameObject>("Prefabs/Battle/Actor"))
             {
                 prefab.GetComponent<Room.MyActor>();
-                prefab.GetComponent<SyncTransform>();
                 var combat = prefab.GetComponent<SolreTor.ActorCombat>();
                 if (combat.skillConfigs.Count > 0) continue;
                 prefab.GetComponent<BoxCollider>().enabled = true;

@@ -124,10 +124,9 @@ public class ActorTestTests : IDisposable
             joiner.BeginOutputReadLine();
             joiner.StandardInput.WriteLine("set BUNetManager port " + port);
             joiner.StandardInput.WriteLine("mouse 100 635");
-            joiner.StandardInput.WriteLine("wait 10");
+            joiner.StandardInput.WriteLine("wait 1");
             joiner.StandardInput.WriteLine("set ActorTest actorId 1003");
             joiner.StandardInput.WriteLine("mouse 1 1 1");
-            joiner.StandardInput.WriteLine("wait 20");
             joiner.StandardInput.Flush();
             Assert.True(Host.Until(() => Shown("remote", "HP") == "480", 30), "the joiner's fighter is not shown");
             Assert.Equal(new[] { 0, 1 }, UnityEngine.Object.FindObjectsOfType<MyActor>().Select(a => a.Team).OrderBy(t => t));

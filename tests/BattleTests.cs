@@ -159,6 +159,13 @@ public class BattleTests
         Assert.Equal("敌方回合", Ui._tips_tx.text);
     }
 
+    // The HP a player's screen shows for its hero (_ui_myPlayer) or the other's (_ui_oppoPlayer).
+    static int Hp(TwoPlayers.Player p, string side)
+    {
+        var m = System.Text.RegularExpressions.Regex.Match(p.Screen, "/Canvas/BattleUI/" + side + "/_actorHp_tx \"(\\d+)\"");
+        return m.Success ? int.Parse(m.Groups[1].Value) : -1;
+    }
+
     static string Tip(TwoPlayers.Player p)
     {
         var m = System.Text.RegularExpressions.Regex.Match(p.Screen, "/Canvas/BattleUI/_tips_tx \"(.*)\"");
@@ -184,20 +191,27 @@ public class BattleTests
             first.Do("call PlayerControl StopCheckSkillStatus", "call BattleFightData GetBattleFightDataManager.set_MySurplusCardCount 4",
                 "call BattleUIManager UpdateMyCard", "call Global Instance.currRoom.battleClient.SendCardCount",
                 "call SolreTor.Actor MyCtrlActor.actorCombat.ExecuteSkill 2001");
-            Assert.True(two.Until(() => Cards("_ui_oppoPlayer", second.Screen) == 4 && Cards("_ui_myPlayer", first.Screen) == 4));
+            // The skill on the target's own screen too: the attacker's buff while it runs, then the hit, the same HP on both.
+            bool buff = false;
+            Assert.True(two.Until(() => (buff |= second.Screen.Contains("/_ui_oppoPlayer/_atkBuffTransform/")) && Cards("_ui_oppoPlayer", second.Screen) == 4
+                && Cards("_ui_myPlayer", first.Screen) == 4 && Hp(second, "_ui_myPlayer") < Hp(second, "_ui_oppoPlayer") && Hp(second, "_ui_myPlayer") == Hp(first, "_ui_oppoPlayer")));
             // My bout ends (skill done, card moved off): the round end reaches the other side, whose bout starts.
             Assert.True(two.Until(() => Tip(second) == "敌方回合结束"));
             Assert.Contains("/_ui_oppoPlayer/_round_tx \"第1轮\"", second.Screen);
             Assert.True(two.Until(() => Tip(second) == "请扫描技能卡" && Tip(first) == "敌方回合"));
-            // The second side's hero falls: game over for both, the first side wins.
-            second.Do("call SolreTor.Actor MyCtrlActor.actorProperties.OnHPUpdateOnClient 0");
-            Assert.True(two.Until(() => first.Screen.Contains("/_vitory_obj [UI_BattleVictory]") && second.Screen.Contains("/_defeat_obj")));
-            Assert.Contains("/_vitory_obj/_addExp_tx \"+20\"", first.Screen);
-            Assert.Contains("/_vitory_obj/_addPoint_tx \"+10\"", first.Screen);
-            Assert.Contains("/_vitory_obj/_lv_tx \"LV.1\"", first.Screen);
-            Assert.DoesNotContain("_vitory_obj", second.Screen);
+            // The first side's hero down to 10 HP on both screens; the second side's skill is a lethal hit: game over for
+            // both, the second side wins.
+            first.Do("call SolreTor.Actor MyCtrlActor.actorNetwork.DropHP " + (Hp(first, "_ui_myPlayer") - 10));
+            Assert.True(two.Until(() => Hp(first, "_ui_myPlayer") == 10 && Hp(second, "_ui_oppoPlayer") == 10));
+            second.Do("call SolreTor.Actor MyCtrlActor.actorCombat.ExecuteSkill 2001");
+            Assert.True(two.Until(() => second.Screen.Contains("/_vitory_obj [UI_BattleVictory]") && first.Screen.Contains("/_defeat_obj")));
+            Assert.Contains("/_ui_myPlayer/_actorHp_tx \"0\"", first.Screen);
+            Assert.Contains("/_vitory_obj/_addExp_tx \"+20\"", second.Screen);
+            Assert.Contains("/_vitory_obj/_addPoint_tx \"+10\"", second.Screen);
+            Assert.Contains("/_vitory_obj/_lv_tx \"LV.1\"", second.Screen);
+            Assert.DoesNotContain("_vitory_obj", first.Screen);
             Assert.True(two.Until(() => first.Screen.Contains("scene Lobby") && second.Screen.Contains("scene Lobby")));
-            Assert.Contains("/Canvas/Up/pointText \"10\"", first.Screen);
+            Assert.Contains("/Canvas/Up/pointText \"10\"", second.Screen);
         }
     }
 
@@ -397,7 +411,7 @@ public sealed class TwoPlayers : IDisposable
         {
             string bin = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "/", data = Path.Combine(Path.GetTempPath(), "battle-" + Guid.NewGuid().ToString("N"));
             server = Start(ns, "mono " + bin + "GameServer.exe " + Host.Port);
-            game = Start(ns, "env " + env + " UNITY_REALTIME=1 http_proxy=http://127.0.0.1:" + Host.Port + " UNITY_DATA=" + data + " mono " + bin + "Player.exe");
+            game = Start(ns, "env " + env + " http_proxy=http://127.0.0.1:" + Host.Port + " UNITY_DATA=" + data + " mono " + bin + "Player.exe");
             game.OutputDataReceived += (s, e) => { if (e.Data != null) lines.Add(e.Data); };
             game.BeginOutputReadLine();
             Do("press UI.SceneEntryUIManager BtnClickActionHandler WeChatLogin");

@@ -74,7 +74,7 @@ public sealed class Lan : IDisposable
     // Cuts or restores a player's cable at the bridge.
     public void Cable(int player, bool up) { Must("-n " + name + "-s link set p" + player + (up ? " up" : " down")); }
 
-    // Frames run only while a player's input is being worked, so every player given keeps running until cond holds.
+    // Looks at the players given until cond holds on their screens.
     public void Until(Func<bool> cond, string what, params Player[] who)
     {
         var watch = Stopwatch.StartNew();
@@ -125,7 +125,7 @@ public sealed class Player : IDisposable
         while (!up && watch.Elapsed.TotalSeconds < 20) System.Threading.Thread.Sleep(50);
         if (!up) { Dispose(); Assert.Fail("no game server in " + ns); }
         game = Start(ns, Path.Combine(dir, "Example.exe"), new Dictionary<string, string> {
-            { "UNITY_REALTIME", "1" }, { "UNITY_DATA", data }, { "UNITY_PLATFORM", "Android" }, { "SIGNIN_OPENID", ns },
+            { "UNITY_DATA", data }, { "UNITY_PLATFORM", "Android" }, { "SIGNIN_OPENID", ns },
             { "SIGNIN_NICKNAME", nickname }, { "SIGNIN_HEADIMGURL", "http://img.example/" + nickname + ".png" },
             { "http_proxy", "http://127.0.0.1:" + Host.Port }, { "LANG", "C.UTF-8" } });
         Read(game.StandardOutput, Line);
@@ -265,18 +265,21 @@ public class RoomTests
             lan.ToRoomList();
             a.Send("press UI.SceneRoom CreateRoom");
             lan.Until(() => b.Shows("\"阿明的房间\"") && c.Shows("\"阿明的房间\""), "room listed", a, b, c);
-            // A player's frames run 0.2 s past each answer: a and b go on a second, so that c stands still, the room listed,
-            // before a counts b and announces the room full.
-            a.Send("wait 1");
-            b.Send("wait 1", "press UI.RoomItem Join");
-            lan.Until(() => a.Shows(Slot("actorB", "name", "小红")), "b joined", a, b);
-
-            // c still lists the room (its frames stood still) and taps it: the host answers "room full" (103).
+            // b and c tap the room at once (both idle first, each 0.2 s past its last answer): the host takes the first to
+            // connect; the other, counted third, is told "room full" (103) and goes back to the list. From here b is in.
+            System.Threading.Thread.Sleep(500);
+            b.Send("press UI.RoomItem Join");
             c.Send("press UI.RoomItem Join");
-            lan.Until(() => c.Shows(List) && !c.Shows(InRoom) && !c.Shows("阿明的房间"), "c turned away", a, b, c);
+            string inside = null;
+            lan.Until(() =>
+            {
+                inside = b.Shows(InRoom) ? "小红" : "老王";
+                Player late = inside == "小红" ? c : b;
+                return !late.Shows(InRoom) && late.Shows(List) && !late.Shows("阿明的房间") && a.Shows(Slot("actorB", "name", inside));
+            }, "one let in, one turned away", a, b, c);
+            if (inside == "老王") { var first = c; c = b; b = first; }
             // Logs come on their own pipe, after the screen that shows the outcome.
             lan.Until(() => c.Log.Contains("OnConnected") && a.Log.Contains("clientsCount:3 / currRoomMaxPlayerCount:2"), "c was let in, then counted", a, c);
-            Assert.Contains(Slot("actorB", "name", "小红"), a.Screen);
 
             b.Send("press UI.PanelInRoom Back");
             lan.Until(() => a.Shows(Slot("actorB", "stateText", "等待加入")) && b.Shows("\"阿明的房间\""), "b left", a, b);

@@ -24,9 +24,11 @@ namespace UnityEngine
         static readonly Queue<Action> s_Posts = new Queue<Action>();
         static string s_PendingScene;
         static int s_Frame;
-        static readonly bool s_RealTime = Environment.GetEnvironmentVariable("UNITY_REALTIME") != null;
 
         public static Action<string> SceneBuilder;
+
+        // Set by the start: RunUntil's frames keep pace with the wall clock, as on a device (tests run them at once).
+        public static bool RealTime;
 
         // Raised once per frame after the scripts' FixedUpdate (skipped while timeScale is 0).
         public static event Action FixedStep;
@@ -78,8 +80,7 @@ namespace UnityEngine
             {
                 if (watch.Elapsed.TotalSeconds > realSecondsTimeout) return cond();
                 Frame();
-                // UNITY_REALTIME set: frames keep pace with the wall clock, as players on two machines do.
-                Thread.Sleep(Math.Max(2, s_RealTime ? (int)((Time.unscaledTime - start - watch.Elapsed.TotalSeconds) * 1000) : 0));
+                Thread.Sleep(Math.Max(2, RealTime ? (int)((Time.unscaledTime - start - watch.Elapsed.TotalSeconds) * 1000) : 0));
             }
             return true;
         }

@@ -98,6 +98,11 @@ namespace UnityEngine.Networking
                 SyncLists.Apply(ClientScene.objects, payload);
                 return;
             }
+            if (msgType == MsgType.Rpc)
+            {
+                RemoteCalls.Run(ClientScene.objects, payload);
+                return;
+            }
             NetworkConnection.InvokeHandler(handlers, msgType, conn, payload);
         }
 

@@ -18,6 +18,12 @@ namespace UnityEngine.Networking
 
         public static bool active { get; private set; }
 
+        // The host's local client (connection 0), which shares the server's instances.
+        internal static bool hasLocalClient
+        {
+            get { return slots.Count > 0 && slots[0] != null; }
+        }
+
         // Index = connectionId; slots of closed connections are null.
         public static List<NetworkConnection> connections
         {
@@ -116,12 +122,9 @@ namespace UnityEngine.Networking
                 SetClientReady(conn);
                 return;
             }
-            if (msgType == MsgType.SyncList)
+            if (msgType == MsgType.Command)
             {
-                if (SyncLists.Apply(spawned, payload))
-                {
-                    SendToRemotes(msgType, payload, conn);
-                }
+                RemoteCalls.Run(spawned, payload);
                 return;
             }
             NetworkConnection.InvokeHandler(handlers, msgType, conn, payload);
@@ -316,12 +319,12 @@ namespace UnityEngine.Networking
             }
         }
 
-        // To every ready client of another process but one.
-        internal static void SendToRemotes(short msgType, byte[] payload, NetworkConnection except)
+        // To every ready client of another process.
+        internal static void SendToRemotes(short msgType, byte[] payload)
         {
             foreach (NetworkConnection conn in slots)
             {
-                if (conn != null && conn != except && conn.isReady && conn.peer == null && !conn.closed)
+                if (conn != null && conn.isReady && conn.peer == null && !conn.closed)
                 {
                     conn.SendBytes(msgType, payload);
                 }

@@ -1,6 +1,6 @@
-// Stand-in for UNet's SyncList<T> and SyncListStruct<T>. Insert and Clear call Callback on this list. There is no
-// weaver: when its object is spawned the list is bound to it (SyncLists below) and a change made in any process goes
-// to the server, which takes it and hands it to the other clients; there the list is replaced and Callback runs (not
+// Stand-in for UNet's SyncList<T> and SyncListStruct<T>. Insert and Clear call Callback on this list. When its object
+// is spawned the list is bound to it (SyncLists below, the weaver's part) and a change made on the server goes to every
+// remote client; there the list is replaced and Callback runs (not
 // before the object's Start: until then it is the spawn state, as UNet's). SyncListStruct writes an item's public
 // fields in order, as the weaver's code does (ints packed).
 using System;
@@ -175,30 +175,24 @@ namespace UnityEngine.Networking
                 return;
             }
             NetworkIdentity identity = list.Owner.GetComponent<NetworkIdentity>();
-            byte[] msg = Message(identity, Of(identity).IndexOf(list), list);
             if (NetworkServer.active)
             {
-                NetworkServer.SendToRemotes(MsgType.SyncList, msg, null);
-            }
-            else if (ClientScene.readyConnection != null && !ClientScene.readyConnection.closed)
-            {
-                ClientScene.readyConnection.SendBytes(MsgType.SyncList, msg);
+                NetworkServer.SendToRemotes(MsgType.SyncList, Message(identity, Of(identity).IndexOf(list), list));
             }
         }
 
-        // Replaces the named list of one of these objects; false if there is no such object.
-        internal static bool Apply(Dictionary<NetworkInstanceId, NetworkIdentity> objects, byte[] payload)
+        // Replaces the named list of one of these objects, if it is here.
+        internal static void Apply(Dictionary<NetworkInstanceId, NetworkIdentity> objects, byte[] payload)
         {
             NetworkReader reader = new NetworkReader(payload);
             NetworkIdentity identity;
             if (!objects.TryGetValue(new NetworkInstanceId(reader.ReadPackedUInt32()), out identity) || !identity)
             {
-                return false;
+                return;
             }
             List<ISyncList> lists = Of(identity);
             ISyncList list = lists[(int)reader.ReadPackedUInt32()];
             list.Read(reader, list.Owner.started);
-            return true;
         }
     }
 }
