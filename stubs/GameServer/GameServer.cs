@@ -22,8 +22,7 @@ public static partial class GameServer
         public int status;
     }
 
-    // Rules (see the report / README): a new account starts with one draw; each accepted battle
-    // result gives the same reward to the sender, as the action inside the envelope cannot be read.
+    // Rules: see README ("The server stand-in's rules").
     const int NewUserDraws = 1;
     const int BattleExp = 20;
     const int BattlePoint = 10;
