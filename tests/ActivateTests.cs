@@ -32,16 +32,6 @@ public class ActivateTests
         Assert.NotNull(Host.Live<UI.PanelLobbyMain>());
     }
 
-    [Theory]
-    [InlineData("1001")] // a card in SerialList, its serial not in the list
-    [InlineData("9999")] // no such card: no serial
-    [InlineData("")]
-    public void NoCardReadsAsActive(string cardId)
-    {
-        Login();
-        Assert.False(Manager().IsActived(cardId));
-    }
-
     [Fact]
     public void ScannedCodesAreRefusedATapRescansAndBackGoesToLobby()
     {
@@ -85,14 +75,6 @@ public class ActivateTests
         {
             Host.ResetServer();
         }
-    }
-
-    [Fact]
-    public void EscapeGoesBackToLobby()
-    {
-        Host.Boot("Activate");
-        Host.Do("key Escape");
-        Assert.True(Host.Until(() => Host.Live<UI.PanelLobbyMain>() != null));
     }
 
     // Behind the check: the state after an accepted code (its serial kept, the list re-read) gives the

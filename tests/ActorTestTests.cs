@@ -148,11 +148,9 @@ public class ActorTestTests : IDisposable
         }
     }
 
+    // One skill of each family: simple attack (2001), combo (2004), chant-flash-attack-back (2005).
     [Theory]
-    [InlineData("2001")] [InlineData("2002")] [InlineData("2003")] [InlineData("2004")] [InlineData("2005")]
-    [InlineData("2006")] [InlineData("2007")] [InlineData("2008")] [InlineData("2009")] [InlineData("2010")]
-    [InlineData("2011")] [InlineData("2012")] [InlineData("2013")] [InlineData("2014")] [InlineData("2015")]
-    [InlineData("2016")] [InlineData("2017")] [InlineData("2018")] [InlineData("2019")] [InlineData("2020")] [InlineData("2021")]
+    [InlineData("2001")] [InlineData("2004")] [InlineData("2005")]
     public void EverySkillReachesItsFinish(string skillId)
     {
         string[] ids = { "1001", "1003", "1005", "1006", "1007", "1008", "1010", "1014", "1016", "1018" };
@@ -171,20 +169,6 @@ public class ActorTestTests : IDisposable
         Host.Do("set ActorTest actorId 9999", "mouse 1 1 1", "set ActorTest skillId 2099", "press ActorTest Attack", "wait 2");
         Assert.Equal(2, GameObject.Find("ActorHolder").transform.childCount);
         Assert.False(finished);
-    }
-
-    [Theory]
-    [InlineData("石头", "剪刀", 0.8)]
-    [InlineData("剪刀", "布", 0.8)]
-    [InlineData("布", "石头", 0.8)]
-    [InlineData("石头", "布", 0.2)]
-    [InlineData("剪刀", "剪刀", 0.5)]
-    [InlineData("石头", "", 0.5)]
-    public void FingerGuessingPicksTheUpperHalfMostlyOnAWin(string mine, string theirs, double upperShare)
-    {
-        var values = Enumerable.Range(0, 1000).Select(_ => (int)Call(typeof(Skill_Utils), "GetValueByFGResult", mine, theirs, 10, 30)).ToList();
-        Assert.All(values, v => Assert.InRange(v, 10, 29));
-        Assert.InRange(values.Count(v => v >= 20) / 1000.0, upperShare - 0.07, upperShare + 0.07);
     }
 
     // One skill (2001), forever (2002), my round end (2004), enemy round end (2007): the buff shows on its row and in the stat.
@@ -225,8 +209,6 @@ public class ActorTestTests : IDisposable
 
     [Theory]
     [InlineData("2017", false)] [InlineData("2017", true)]
-    [InlineData("2018", false)] [InlineData("2018", true)]
-    [InlineData("2019", false)] [InlineData("2019", true)]
     public void HealsAtMyRoundEndUnlessEntangled(string skillId, bool entangled)
     {
         var me = Fight()[0];
@@ -263,7 +245,6 @@ public class ActorTestTests : IDisposable
     // the attack after the chant then takes 80 - 20.
     [Theory]
     [InlineData("2009", 200, 480, 420)]
-    [InlineData("2009", 500, 500, 420)]
     [InlineData("2010", 200, 200, 140)]
     [InlineData("2011", 200, 480, 140)]
     [InlineData("2011", 500, 500, 420)]

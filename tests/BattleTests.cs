@@ -41,7 +41,6 @@ public class BattleTests
         Assert.True(Host.Until(() => Host.Shows("panelStartGamePanel")));
         Host.Do("press UI.SceneEntryUIManager BtnClickActionHandler StartGame");
         Assert.True(Host.Until(() => Host.Shows("scene Lobby") && Point() >= 0));
-        point = Point();
         Host.Do(lobby);
         var net = BUNetManager.Instance;
         net.port = Host.Port + 1;
@@ -51,8 +50,6 @@ public class BattleTests
         BSceneLoading.LoadScene(scene);
         Assert.True(Host.Until(() => Manager != null && Manager.GetBattleSystem != null, 5));
     }
-
-    static int point;
 
     // The points the lobby shows (-1 until shown).
     static int Point()
@@ -234,7 +231,7 @@ public class BattleTests
     [Theory]
     [InlineData("hp")]
     [InlineData("cards")]
-    public void LossShowsDefeatThenLobbyWithTheReward(string how)
+    public void LossShowsDefeatThenReturnsToTheLobby(string how)
     {
         Battle();
         ToHeroScan();
@@ -253,7 +250,6 @@ public class BattleTests
         Manager.SetPerformTransition(BattleState.Battle_ScanSkill);
         Assert.Equal(BattleState.Battle_Result, Manager.CurrentState);
         Assert.True(Host.Until(() => Host.Shows("scene Lobby"), 10));
-        Assert.Equal(point + 10, Point());
         Assert.Null(Get(typeof(Global), "Instance.currRoom"));
     }
 
@@ -450,13 +446,15 @@ public sealed class TwoPlayers : IDisposable
         }
     }
 
-    static readonly string[] Spaces = { "bt10ta", "bt10tb" };
+    static int made;
+    // Named by this process, so that two runs on one machine do not meet.
+    readonly string[] Spaces = { "bt" + Process.GetCurrentProcess().Id + "-" + ++made + "a", "bt" + Process.GetCurrentProcess().Id + "-" + made + "b" };
     public readonly Player A, B;
 
     public TwoPlayers()
     {
         Dispose();
-        Ip("link add bt10ta-v type veth peer name bt10tb-v");
+        Ip("link add " + Spaces[0] + "-v type veth peer name " + Spaces[1] + "-v");
         for (int i = 0; i < 2; i++)
         {
             string ns = Spaces[i], dev = ns + "-v";

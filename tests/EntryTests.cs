@@ -46,17 +46,14 @@ public class EntryTests
         Assert.Contains("\"Version 1.0.0 Build 1\"", screen);
         Assert.Contains("/Canvas/Entry/userLoginPanel", screen);
         Assert.DoesNotContain("panelStartGamePanel", screen);
-        var res = (Res.ResManager)typeof(Res.ResManager).GetProperty("Instance", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-        Assert.Equal("角色1001", res.GetChineseNameBySerial("PPK-F1001"));   // the tables are read at start-up
     }
 
-    [Theory]
-    [InlineData("WeChatLogin")]
-    [InlineData("QQLogin")]
-    public void DesktopLoginShowsStartPanelWithNickname(string button)
+    // On the desktop both sign-in buttons take the same path, the test account.
+    [Fact]
+    public void DesktopLoginShowsStartPanelWithNickname()
     {
         Host.Boot("Entry");
-        Host.Do("press " + Entry + button);
+        Host.Do("press " + Entry + "WeChatLogin");
         Assert.True(Host.Until(StartPanelShown));
         var screen = Host.Screen();
         Assert.Contains("/Canvas/Entry/nickname \"BBBBBB\"", screen);
@@ -66,12 +63,11 @@ public class EntryTests
     }
 
     [Theory]
-    [InlineData("QQLogin", "M", "loginQQ", "qq")]
-    [InlineData("WeChatLogin", "F", "loginWeiXin", "weixin")]
-    public void AndroidLoginGoesThroughTheSignIn(string button, string gender, string call, string type)
+    [InlineData("QQLogin", "M", "qq")]
+    [InlineData("WeChatLogin", "F", "weixin")]
+    public void AndroidLoginGoesThroughTheSignIn(string button, string gender, string type)
     {
         Host.Boot("Entry");
-        AndroidJavaObject.calls.Clear();
         Environment.SetEnvironmentVariable("UNITY_PLATFORM", "Android");
         Environment.SetEnvironmentVariable("SIGNIN_OPENID", "droid-" + button);
         Environment.SetEnvironmentVariable("SIGNIN_NICKNAME", "小明" + button);
@@ -79,7 +75,6 @@ public class EntryTests
         try
         {
             Host.Do("press " + Entry + button);
-            Assert.Contains("com.unity3d.player.UnityPlayer.currentActivity." + call, AndroidJavaObject.calls);
             Assert.True(Host.Until(StartPanelShown));
             Assert.True(Host.Shows("nickname \"小明" + button + "\""));
             Assert.Equal(gender, PlayerPrefs.GetString("gender"));

@@ -105,16 +105,13 @@ public class LobbyTests
         Assert.DoesNotContain("panelStartGamePanel", Host.Screen());
     }
 
-    [Theory]
-    [InlineData("GotoMRScene", "您未激活该功能\n请使用MR眼镜激活码激活！")]
-    [InlineData("GotoARScene", "该模块尚未开通！")]
-    [InlineData("GotoOneMode", "该模块尚未开通！")]
-    [InlineData("GotoMoreMode", "该模块尚未开通！")]
-    public void ModeButtonsAlert(string button, string alert)
+    // The modes not open yet (AR, one-player, more) share one alert; the MR mode's refusal is in ActivateTests.
+    [Fact]
+    public void ModeButtonsAlert()
     {
         EnterLobby();
-        Host.Do("press UI.PanelLobbyMain " + button);
-        Assert.Equal(alert, Host.Live<DialogAlert>().text.text);
+        Host.Do("press UI.PanelLobbyMain GotoARScene");
+        Assert.Equal("该模块尚未开通！", Host.Live<DialogAlert>().text.text);
         Assert.Equal("Lobby", Scene());
     }
 

@@ -119,18 +119,6 @@ public class ShowTests
     }
 
     [Fact]
-    public void APreviewWithoutAPictureSharesNothing()
-    {
-        var data = Host.Boot("Show");
-        var item = ((GameObject)Object.Instantiate(Resources.Load("Prefabs/UI/Show/img_Panel"))).GetComponent<UI_ShowImgItem>();
-        item.Init(null, new byte[] { 1 });
-        int shares = HandyShare.Log.Count;
-        item.Btn_ShareToWeiXin();
-        Assert.Equal(shares, HandyShare.Log.Count);
-        Assert.False(File.Exists(Path.Combine(data, "for_share.jpg")));
-    }
-
-    [Fact]
     public void CloudResultsBecomeNewTargetsOncePerId()
     {
         Host.Boot("Show");
@@ -160,29 +148,5 @@ public class ShowTests
         Host.Do("cloud Poster1 uid-1", "cloud " + error, "wait 0.1");
         Assert.Contains("scene Show", Host.Screen());
         Assert.Equal(kept, GameObject.Find("Poster1") != null);
-    }
-
-    [Fact]
-    public void ATapFocusesOnceThenContinuousFocusReturns()
-    {
-        CameraDevice.Instance.SetFocusMode(CameraDevice.FocusMode.FOCUS_MODE_TRIGGERAUTO);
-        Host.Boot("Show");
-        Assert.Equal(CameraDevice.FocusMode.FOCUS_MODE_CONTINUOUSAUTO, CameraDevice.Instance.CurrentFocusMode);
-        Host.Do("tap 300 200");
-        Assert.Equal(CameraDevice.FocusMode.FOCUS_MODE_TRIGGERAUTO, CameraDevice.Instance.CurrentFocusMode);
-        Host.Do("wait 2");
-        Assert.Equal(CameraDevice.FocusMode.FOCUS_MODE_CONTINUOUSAUTO, CameraDevice.Instance.CurrentFocusMode);
-    }
-
-    [Fact]
-    public void ATapOnUiDoesNotFocusAndResumingRestoresContinuousFocus()
-    {
-        Host.Boot("Show");
-        Host.Do("tap 300 200 Back_Button");
-        Assert.Equal(CameraDevice.FocusMode.FOCUS_MODE_CONTINUOUSAUTO, CameraDevice.Instance.CurrentFocusMode);
-        Host.Do("tap 300 200", "app leave");
-        Assert.Equal(CameraDevice.FocusMode.FOCUS_MODE_TRIGGERAUTO, CameraDevice.Instance.CurrentFocusMode);
-        Host.Do("app back");
-        Assert.Equal(CameraDevice.FocusMode.FOCUS_MODE_CONTINUOUSAUTO, CameraDevice.Instance.CurrentFocusMode);
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for UNet's NetworkReader: reads what NetworkWriter wrote, in the same byte layout.
+// Stand-in for UNet's NetworkReader: reads what NetworkWriter wrote, in its layout.
 using System;
 using System.Text;
 
@@ -84,32 +84,7 @@ namespace UnityEngine.Networking
 
         public uint ReadPackedUInt32()
         {
-            byte a0 = ReadByte();
-            if (a0 < 241)
-            {
-                return a0;
-            }
-            byte a1 = ReadByte();
-            if (a0 <= 248)
-            {
-                return 240 + 256 * (uint)(a0 - 241) + a1;
-            }
-            byte a2 = ReadByte();
-            if (a0 == 249)
-            {
-                return 2288 + 256 * (uint)a1 + a2;
-            }
-            byte a3 = ReadByte();
-            if (a0 == 250)
-            {
-                return a1 + ((uint)a2 << 8) + ((uint)a3 << 16);
-            }
-            byte a4 = ReadByte();
-            if (a0 == 251)
-            {
-                return a1 + ((uint)a2 << 8) + ((uint)a3 << 16) + ((uint)a4 << 24);
-            }
-            throw new IndexOutOfRangeException("NetworkReader: bad packed value tag " + a0);
+            return ReadUInt32();
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for UNet's NetworkWriter: little-endian writes with UNet's byte layout.
+// Stand-in for UNet's NetworkWriter: little-endian writes in a plain layout of its own.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -87,36 +87,10 @@ namespace UnityEngine.Networking
             Write(value.w);
         }
 
-        // 1 byte up to 240, 2 up to 2287, 3 up to 67823, then 250 + 3 bytes or 251 + 4 bytes.
+        // Both ends are stand-ins: a packed uint travels as a plain four-byte uint.
         public void WritePackedUInt32(uint value)
         {
-            if (value <= 240)
-            {
-                WriteByte((byte)value);
-            }
-            else if (value <= 2287)
-            {
-                WriteByte((byte)((value - 240) / 256 + 241));
-                WriteByte((byte)((value - 240) % 256));
-            }
-            else if (value <= 67823)
-            {
-                WriteByte(249);
-                WriteByte((byte)((value - 2288) / 256));
-                WriteByte((byte)((value - 2288) % 256));
-            }
-            else if (value <= 16777215)
-            {
-                WriteByte(250);
-                WriteByte((byte)value);
-                WriteByte((byte)(value >> 8));
-                WriteByte((byte)(value >> 16));
-            }
-            else
-            {
-                WriteByte(251);
-                WriteUInt32(value);
-            }
+            WriteUInt32(value);
         }
     }
 }

@@ -2,8 +2,7 @@
 // (TencentLogin_Android) uses it: a sign-in service stand-in, plain, no checks. The activity's loginQQ / loginWeiXin
 // (gameObjectName, callbackName) answer on the next frame, like UnitySendMessage from the sign-in SDK, for a user who
 // signed in: SIGNIN_OPENID (default "android-user-1"), SIGNIN_NICKNAME (default "玩家"), SIGNIN_GENDER ("M" default, or
-// "F"), SIGNIN_HEADIMGURL (default ""). Every other call (logoutQQ, ...) does nothing and is only recorded in
-// AndroidJavaObject.calls.
+// "F"), SIGNIN_HEADIMGURL (default ""). Every other call (logoutQQ, ...) does nothing.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -12,9 +11,6 @@ namespace UnityEngine
 {
     public class AndroidJavaObject
     {
-        // "<class name>.<method>" of every call, for the host to read.
-        public static readonly List<string> calls = new List<string>();
-
         readonly string className;
 
         public AndroidJavaObject(string className)
@@ -30,7 +26,6 @@ namespace UnityEngine
 
         public void Call(string methodName, params object[] args)
         {
-            lock (calls) calls.Add(className + "." + methodName);
             if ((methodName == "loginQQ" || methodName == "loginWeiXin") && args.Length >= 2)
             {
                 string target = (string)args[0], callback = (string)args[1];

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Camera, Canvas and Screen: fields are held; the projection helpers do real perspective/orthographic maths.
+// Stand-in for Unity's Camera, Canvas and Screen: fields are held; the projection helpers do real perspective maths.
 using System;
 
 namespace UnityEngine
@@ -48,7 +48,6 @@ namespace UnityEngine
         public float nearClipPlane { get; set; } = 0.3f;
         public float farClipPlane { get; set; } = 1000f;
         public float orthographicSize { get; set; } = 5f;
-        public bool orthographic { get; set; }
 
         public int pixelWidth { get { return (int)(rect.width * Screen.width); } }
         public int pixelHeight { get { return (int)(rect.height * Screen.height); } }
@@ -66,7 +65,7 @@ namespace UnityEngine
             }
         }
 
-        // Unset, it is built from fieldOfView/orthographicSize, aspect and clip planes (column-major, OpenGL style).
+        // Unset, it is built from fieldOfView, aspect and clip planes (column-major, OpenGL style).
         public Matrix4x4 projectionMatrix
         {
             get
@@ -74,23 +73,12 @@ namespace UnityEngine
                 if (m_HasCustomProjection) return m_Projection;
                 var m = new Matrix4x4();
                 float n = nearClipPlane, f = farClipPlane;
-                if (orthographic)
-                {
-                    m[0] = 1f / (orthographicSize * Aspect);
-                    m[5] = 1f / orthographicSize;
-                    m[10] = -2f / (f - n);
-                    m[14] = -(f + n) / (f - n);
-                    m[15] = 1f;
-                }
-                else
-                {
-                    float t = (float)Math.Tan(fieldOfView * Math.PI / 360.0);
-                    m[0] = 1f / (t * Aspect);
-                    m[5] = 1f / t;
-                    m[10] = -(f + n) / (f - n);
-                    m[14] = -2f * f * n / (f - n);
-                    m[11] = -1f;
-                }
+                float t = (float)Math.Tan(fieldOfView * Math.PI / 360.0);
+                m[0] = 1f / (t * Aspect);
+                m[5] = 1f / t;
+                m[10] = -(f + n) / (f - n);
+                m[14] = -2f * f * n / (f - n);
+                m[11] = -1f;
                 return m;
             }
             set { m_Projection = value; m_HasCustomProjection = true; }
@@ -99,7 +87,7 @@ namespace UnityEngine
         // Half extents of the view at distance z in front of the camera.
         void HalfExtents(float z, out float hw, out float hh)
         {
-            hh = orthographic ? orthographicSize : z * (float)Math.Tan(fieldOfView * Math.PI / 360.0);
+            hh = z * (float)Math.Tan(fieldOfView * Math.PI / 360.0);
             hw = hh * Aspect;
         }
 

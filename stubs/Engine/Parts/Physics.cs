@@ -1,4 +1,4 @@
-// Stand-in for Unity's physics: Raycast against box colliders and OnTriggerEnter on overlap; there are no rigid bodies.
+// Stand-in for Unity's physics: Raycast against box colliders and OnTriggerEnter for point triggers; no rigid bodies.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -32,7 +32,6 @@ namespace UnityEngine
         }
 
         public bool enabled { get; set; } = true;
-        public bool isTrigger { get; set; }
     }
 
     public class BoxCollider : Collider
@@ -61,17 +60,6 @@ namespace UnityEngine
             foreach (var a in axes)
                 if (Math.Abs(Vector3.Dot(p - c, a)) > Vector3.Dot(a, a)) return false;
             return true;
-        }
-
-        internal void WorldAabb(out Vector3 min, out Vector3 max)
-        {
-            Vector3 c; Vector3[] axes;
-            WorldBox(out c, out axes);
-            float ex = Math.Abs(axes[0].x) + Math.Abs(axes[1].x) + Math.Abs(axes[2].x);
-            float ey = Math.Abs(axes[0].y) + Math.Abs(axes[1].y) + Math.Abs(axes[2].y);
-            float ez = Math.Abs(axes[0].z) + Math.Abs(axes[1].z) + Math.Abs(axes[2].z);
-            min = new Vector3(c.x - ex, c.y - ey, c.z - ez);
-            max = new Vector3(c.x + ex, c.y + ey, c.z + ez);
         }
     }
 
@@ -123,40 +111,18 @@ namespace UnityEngine
             return found;
         }
 
-        // Trigger pairs overlapping at the last fixed step; an OnTriggerEnter is sent only when a pair starts overlapping.
+        // Point triggers inside a box at the last fixed step; an OnTriggerEnter is sent only when one enters.
         static HashSet<KeyValuePair<Object, Object>> touching = new HashSet<KeyValuePair<Object, Object>>();
         static readonly Dictionary<Type, MethodInfo> enterMethods = new Dictionary<Type, MethodInfo>();
 
-        // Run on each fixed step. Two colliders on different objects, one of them a trigger, touch when their world
-        // bounding boxes overlap; both objects get OnTriggerEnter(other). An object with an OnTriggerEnter script but
-        // no enabled box collider (the game's bullets carry none) counts as a point trigger at its position: it touches a
-        // box that contains that point and gets OnTriggerEnter(box). As in Unity, disabled scripts receive it too.
+        // Run on each fixed step. An object with an OnTriggerEnter script but no enabled box collider (the game's bullets
+        // carry none) counts as a point trigger at its position: it touches a box that contains that point and gets
+        // OnTriggerEnter(box). As in Unity, disabled scripts receive it too.
         internal static void StepTriggers()
         {
             var boxes = LiveBoxes();
             var now = new HashSet<KeyValuePair<Object, Object>>();
             var enters = new List<KeyValuePair<GameObject, Collider>>();
-
-            for (int i = 0; i < boxes.Count; i++)
-            {
-                Vector3 amin, amax;
-                boxes[i].WorldAabb(out amin, out amax);
-                for (int j = i + 1; j < boxes.Count; j++)
-                {
-                    BoxCollider a = boxes[i], b = boxes[j];
-                    if (a.gameObject == b.gameObject || !(a.isTrigger || b.isTrigger)) continue;
-                    Vector3 bmin, bmax;
-                    b.WorldAabb(out bmin, out bmax);
-                    if (amin.x > bmax.x || bmin.x > amax.x || amin.y > bmax.y || bmin.y > amax.y || amin.z > bmax.z || bmin.z > amax.z)
-                        continue;
-                    var key = new KeyValuePair<Object, Object>(a, b);
-                    now.Add(key);
-                    if (touching.Contains(key)) continue;
-                    enters.Add(new KeyValuePair<GameObject, Collider>(a.gameObject, b));
-                    enters.Add(new KeyValuePair<GameObject, Collider>(b.gameObject, a));
-                }
-            }
-
             var boxed = new HashSet<GameObject>();
             foreach (var box in boxes) boxed.Add(box.gameObject);
             foreach (var mb in Object.FindObjectsOfType<MonoBehaviour>())

@@ -60,18 +60,15 @@ namespace UnityEngine.UI
 
         float m_Value;
 
-        public float minValue = 0f;
-        public float maxValue = 1f;
-
         public SliderEvent onValueChanged { get; } = new SliderEvent();
 
-        // Clamped to minValue..maxValue; a change fires onValueChanged, as in Unity.
+        // Clamped to Unity's default range 0..1; a change fires onValueChanged, as in Unity.
         public float value
         {
             get { return m_Value; }
             set
             {
-                float v = Mathf.Clamp(value, minValue, maxValue);
+                float v = Mathf.Clamp(value, 0f, 1f);
                 if (v == m_Value) return;
                 m_Value = v;
                 onValueChanged.Invoke(v);

@@ -62,8 +62,6 @@ namespace UnityEngine
             new Thread(() => Fetch(postData, h)) { IsBackground = true, Name = "WWW" }.Start();
         }
 
-        public bool isDone { get { return m_Done; } }
-
         public override bool keepWaiting { get { return !m_Done; } }
 
         // null on success; the HTTP status ("404 Not Found") or the failure's message otherwise.

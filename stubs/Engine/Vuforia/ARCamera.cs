@@ -10,8 +10,19 @@ namespace Vuforia
         void OnVideoBackgroundConfigChanged();
     }
 
-    public class VuforiaAbstractBehaviour : MonoBehaviour
+    public class VuforiaBehaviour : MonoBehaviour
     {
+        static VuforiaBehaviour mInstance;
+
+        public static VuforiaBehaviour Instance
+        {
+            get
+            {
+                if (!mInstance) mInstance = FindObjectOfType<VuforiaBehaviour>();
+                return mInstance;
+            }
+        }
+
         [NonSerialized] List<Action> mStartedCallbacks = new List<Action>();
         [NonSerialized] List<Action<bool>> mPauseCallbacks = new List<Action<bool>>();
 
@@ -41,20 +52,6 @@ namespace Vuforia
         }
     }
 
-    public class VuforiaBehaviour : VuforiaAbstractBehaviour
-    {
-        static VuforiaBehaviour mInstance;
-
-        public static VuforiaBehaviour Instance
-        {
-            get
-            {
-                if (!mInstance) mInstance = FindObjectOfType<VuforiaBehaviour>();
-                return mInstance;
-            }
-        }
-    }
-
     public class CameraDevice
     {
         public enum CameraDirection { CAMERA_DEFAULT, CAMERA_FRONT }
@@ -66,7 +63,6 @@ namespace Vuforia
         bool mInited = true;
         bool mStarted = true;
         CameraDirection mDirection = CameraDirection.CAMERA_DEFAULT;
-        FocusMode mFocusMode = FocusMode.FOCUS_MODE_CONTINUOUSAUTO;
 
         public bool Init(CameraDirection direction)
         {
@@ -103,12 +99,9 @@ namespace Vuforia
         }
 
         // Host view of the focus mode last set.
-        public FocusMode CurrentFocusMode { get { return mFocusMode; } }
-
         public bool SetFocusMode(FocusMode mode)
         {
             Debug.Log("Camera focus mode " + mode);
-            mFocusMode = mode;
             return true;
         }
     }

@@ -47,12 +47,12 @@ namespace Vuforia
             public string MetaData;
         }
 
-        readonly List<ImageTargetAbstractBehaviour> mEnabled = new List<ImageTargetAbstractBehaviour>();
+        readonly List<ImageTargetBehaviour> mEnabled = new List<ImageTargetBehaviour>();
 
         // Makes the given object the found target: it carries an image target named after the result.
-        public ImageTargetAbstractBehaviour EnableTracking(TargetSearchResult result, GameObject go)
+        public ImageTargetBehaviour EnableTracking(TargetSearchResult result, GameObject go)
         {
-            ImageTargetAbstractBehaviour target = go.GetComponent<ImageTargetAbstractBehaviour>();
+            ImageTargetBehaviour target = go.GetComponent<ImageTargetBehaviour>();
             if (!target) target = go.AddComponent<ImageTargetBehaviour>();
             target.TrackableName = result.TargetName;
             go.name = result.TargetName;
@@ -63,7 +63,7 @@ namespace Vuforia
         public void ClearTrackables(bool destroyGameObjects)
         {
             Debug.Log("Cloud targets cleared: " + mEnabled.Count);
-            foreach (ImageTargetAbstractBehaviour t in mEnabled)
+            foreach (ImageTargetBehaviour t in mEnabled)
             {
                 if (!t) continue;
                 t.SetStatus(TrackableBehaviour.Status.NOT_FOUND);

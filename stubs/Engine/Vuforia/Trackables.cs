@@ -52,18 +52,14 @@ namespace Vuforia
         public string Name { get { return mBehaviour.TrackableName; } }
     }
 
-    public class ImageTargetAbstractBehaviour : TrackableBehaviour
+    public class ImageTargetBehaviour : TrackableBehaviour
     {
         public ImageTarget ImageTarget { get { return new ImageTarget(this); } }
     }
 
-    public class ImageTargetBehaviour : ImageTargetAbstractBehaviour { }
-
-    public class VirtualButtonAbstractBehaviour : MonoBehaviour
+    public class VirtualButtonBehaviour : MonoBehaviour
     {
         // Set by the host: a finger covers the button area on the card.
         public bool Pressed { get; set; }
     }
-
-    public class VirtualButtonBehaviour : VirtualButtonAbstractBehaviour { }
 }
