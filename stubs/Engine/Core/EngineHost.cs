@@ -58,6 +58,8 @@ namespace UnityEngine
             Resources.Reset();
             PlayerPrefs.Reset();
             Random.Reset();
+            Networking.NetworkServer.Shutdown();
+            Networking.ClientScene.Reset();
             SceneManager.active = "";
             s_PendingScene = scene;
         }

@@ -20,6 +20,15 @@ namespace UnityEngine.Networking
             get { return spawnedObjects; }
         }
 
+        // A fresh start of the app (EngineHost.Boot): not ready, nothing spawned or registered.
+        internal static void Reset()
+        {
+            ready = false;
+            readyConnection = null;
+            spawnedObjects.Clear();
+            prefabs.Clear();
+        }
+
         // Needs a listening server; the client is connection 0 there.
         public static NetworkClient ConnectLocalServer()
         {

@@ -1,8 +1,7 @@
 // Stand-in for UNet's SyncList<T> and SyncListStruct<T>. Insert and Clear call Callback on this list. When its object
 // is spawned the list is bound to it (SyncLists below, the weaver's part) and a change made on the server goes to every
-// remote client; there the list is replaced and Callback runs (not
-// before the object's Start: until then it is the spawn state, as UNet's). SyncListStruct writes an item's public
-// fields in order, as the weaver's code does (ints packed).
+// remote client; there the list is replaced and Callback runs (not before the object's Start: until then it is the
+// spawn state, as UNet's). SyncListStruct writes an item's public fields in order, as the weaver's code does.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
