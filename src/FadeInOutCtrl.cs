@@ -61,6 +61,8 @@ public class FadeInOutCtrl : MonoBehaviour {
                     yield return new WaitForSeconds(0.5f);
                 }
             }
+            // Without any Graphic the pass above never yields, so each pass waits a frame.
+            yield return null;
         }
     }
 }
