@@ -51,8 +51,6 @@ public class DialogConfirm : MonoBehaviour
         return Show(prefab, parent, content, timePause, confirmEvent, null);
     }
     static public DialogConfirm Show(Object prefab, Transform parent, string content, bool timePause, Delegate confirmEvent, Delegate cancelEvent) {
-        // The pause flag is static, so the most recent Show decides it for every open dialog.
-        canPauseTime = timePause;
         GameObject dialog = Instantiate(prefab) as GameObject;
         dialog.transform.SetParent(parent);
         dialog.transform.localPosition = Vector3.zero;
@@ -63,6 +61,8 @@ public class DialogConfirm : MonoBehaviour
         dialog.GetComponent<DialogConfirm>().SetContent(content, confirmEvent, cancelEvent);
 
         DialogConfirm comp = dialog.GetComponent<DialogConfirm>();
+        // Each dialog keeps its own pause flag, so a later Show does not change it.
+        comp.canPauseTime = timePause;
         // Uses the root when no inner panel is assigned, so the pop-in scale always has a target.
         if (!comp.dialog)
         {
@@ -70,17 +70,19 @@ public class DialogConfirm : MonoBehaviour
         }
         comp.dialog.localScale = Vector3.zero;
         // Time is paused only from the tween's end callback, after the 0.2 s pop-in.
-        BTween.Scale(comp.dialog, Vector3.one, 0.2f, BTween.EaseType.BackEaseOut, ScaleEnd);
+        BTween.Scale(comp.dialog, Vector3.one, 0.2f, BTween.EaseType.BackEaseOut, comp.ScaleEnd);
         return comp;
     }
-    static bool canPauseTime = false;
-    static float timeScale;
-    static void ScaleEnd() {
+    bool canPauseTime = false;
+    bool timePaused = false;
+    float timeScale;
+    void ScaleEnd() {
         if (canPauseTime)
         {
             // Saves the current scale so that closing restores it instead of forcing 1.
             timeScale = Time.timeScale; 
             Time.timeScale = 0f;
+            timePaused = true;
         }
     }
     void SetContent(string content, Delegate confirmEvent, Delegate cancelEvent) {
@@ -111,11 +113,13 @@ public class DialogConfirm : MonoBehaviour
         Destroy();
     }
     void Destroy() {
-        if (canPauseTime)
+        if (timePaused)
         {
             // Restores time only when this dialog paused it.
             Time.timeScale = timeScale;
         }
+        // Answered during the pop-in: the tween's end no longer pauses time.
+        canPauseTime = false;
         Destroy(this.gameObject);
     }
 }
