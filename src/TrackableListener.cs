@@ -84,7 +84,10 @@ public class TrackableListener : MonoBehaviour, ITrackableEventHandler
             return;
         }
 
-        _uiShowManager.ClearObj();
+        if (_uiShowManager)
+        {
+            _uiShowManager.ClearObj();
+        }
 
         // The figure is built once per target and reused. Touch scaling and rotation are added but
         // stay disabled.

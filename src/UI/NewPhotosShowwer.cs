@@ -146,6 +146,8 @@ namespace UI
                     Destroy(items[i].go);
                 }
                 items = null;
+                // Input waits for the new items, which are built a frame later.
+                hasLoaded = false;
             }
             currIndex = curIndex;
             photoshowPanel.SetActive(true);
