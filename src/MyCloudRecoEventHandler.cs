@@ -156,8 +156,8 @@ public class MyCloudRecoEventHandler : MonoBehaviour, ICloudRecoEventHandler
     #endregion //ICLOUD_RECO_EVENT_HANDLER_METHODS
 
     /// <summary>
-    /// When scanning resumes, all cloud trackables are cleared. currRecoTargetId is kept, so the
-    /// same id found again afterwards creates no new target.
+    /// When scanning resumes, all cloud trackables are cleared, and currRecoTargetId with them, so
+    /// the same id found again afterwards creates a new target.
     /// </summary>
     public void OnStateChanged(bool scanning)
     {
@@ -167,6 +167,7 @@ public class MyCloudRecoEventHandler : MonoBehaviour, ICloudRecoEventHandler
             {
                 // Clear all known trackables
                 myObjectTracker.TargetFinder.ClearTrackables(false);
+                currRecoTargetId = string.Empty;
             }
             else
             {

@@ -129,7 +129,7 @@ public class ShowTests
     }
 
     [Fact]
-    public void ScanningOnAgainClearsTheCloudTargets()
+    public void ScanningOnAgainClearsTheCloudTargetsAndFindsThemAgain()
     {
         Host.Boot("Show");
         Host.Do("cloud Poster1 uid-1", "card show Poster1");
@@ -137,6 +137,8 @@ public class ShowTests
         Assert.Equal(TrackableBehaviour.Status.TRACKED, target.CurrentStatus);
         Host.Do("cloud UPDATE_ERROR_BAD_FRAME_QUALITY", "wait 1.1");
         Assert.Equal(TrackableBehaviour.Status.NOT_FOUND, target.CurrentStatus);
+        Host.Do("cloud Poster1 uid-1");
+        Assert.Equal(2, Object.FindObjectsOfType<CloudTargetResult>().Count(c => c.name == "Poster1"));
     }
 
     [Theory]
