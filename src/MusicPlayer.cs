@@ -7,7 +7,7 @@ public class MusicPlayer
 {
     /// <summary>
     /// Settings are kept in statics so they can be set before the player exists; the setters apply
-    /// them only to an existing player.
+    /// them to an existing player, and a new player takes them when it is created.
     /// </summary>
     private static bool isMusicOn = true;
     private static float volume = 1;
@@ -59,6 +59,8 @@ public class MusicPlayer
             Object.DontDestroyOnLoad(o);
             player = o.AddComponent<AudioSource>();
             player.playOnAwake = false;
+            player.volume = volume;
+            player.enabled = isMusicOn;
         }
     }
 
