@@ -97,6 +97,11 @@ public class ThirdPersonController : MonoBehaviour
             //根据指定触发按键抬起，恢复到前一个状态（默认动画）
 			if ((anima.鼠标) && Input.GetMouseButtonUp(0))
 			{
+				// The same release lets go of a previous mouse action too, so it is forgotten.
+				if (controller.previousState != null && controller.previousState.anima.鼠标)
+				{
+					controller.previousState = null;
+				}
 				// Releasing the trigger returns to previousState; when that is null, SetState
 				// cross-fades back to the idle clip.
 				controller.SetState(controller.previousState);
