@@ -96,10 +96,15 @@ public class TouchRotateByOneFinger : MonoBehaviour
                 {
                     OnMove();
                 }
-                else if (Input.GetTouch(0).phase == TouchPhase.Ended)
+                else if (Input.GetTouch(0).phase == TouchPhase.Ended || Input.GetTouch(0).phase == TouchPhase.Canceled)
                 {
                     OnUp();
                 }
+            }
+            // 两指同时抬起时没有单指的抬起，手指全部离开也算释放
+            else if (Input.touchCount == 0 && canDrag)
+            {
+                OnUp();
             }
         }
 
@@ -108,11 +113,11 @@ public class TouchRotateByOneFinger : MonoBehaviour
         {
             if (freeRotation)
             {
-                trans.Rotate(cameraTrans.up, autoRotateSpeed * Time.deltaTime);
+                trans.Rotate(cameraTrans.up, autoRotateSpeed * Time.deltaTime, Space.World);
             }
             else
             {
-                trans.Rotate(trans.up, autoRotateSpeed * Time.deltaTime);
+                trans.Rotate(trans.up, autoRotateSpeed * Time.deltaTime, Space.World);
             }
         }
     }
@@ -168,11 +173,11 @@ public class TouchRotateByOneFinger : MonoBehaviour
             {
                 if (xAxisEnable)
                 {
-                    trans.Rotate(cameraTrans.up, -deltaPos.x);
+                    trans.Rotate(cameraTrans.up, -deltaPos.x, Space.World);
                 }
                 if (yAxisEnable)
                 {
-                    trans.Rotate(cameraTrans.right, deltaPos.y);
+                    trans.Rotate(cameraTrans.right, deltaPos.y, Space.World);
                 }
             }
             else
@@ -187,11 +192,11 @@ public class TouchRotateByOneFinger : MonoBehaviour
                 }
                 if (xAxisEnable)
                 {
-                    trans.Rotate(trans.up, -deltaPos.x);
+                    trans.Rotate(trans.up, -deltaPos.x, Space.World);
                 }
                 if (yAxisEnable)
                 {
-                    trans.Rotate(cameraTrans.right, deltaPos.y);
+                    trans.Rotate(cameraTrans.right, deltaPos.y, Space.World);
                 }
             }
         }

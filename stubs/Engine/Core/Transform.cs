@@ -4,6 +4,8 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
+    public enum Space { World = 0, Self = 1 }
+
     public class Transform : Component
     {
         internal Transform m_Parent;
@@ -117,6 +119,12 @@ namespace UnityEngine
         public void Rotate(Vector3 eulers) { m_Rot = m_Rot * Quaternion.Euler(eulers); }
 
         public void Rotate(Vector3 axis, float angle) { m_Rot = m_Rot * Quaternion.AngleAxis(angle, axis); }
+
+        public void Rotate(Vector3 axis, float angle, Space relativeTo)
+        {
+            if (relativeTo == Space.Self) Rotate(axis, angle);
+            else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
+        }
 
         public void Translate(Vector3 translation) { position += TransformDirection(translation); }
 
