@@ -161,17 +161,16 @@ public class TouchScaleByTwoFingers : MonoBehaviour
             {
                 if (Input.GetTouch(0).phase == TouchPhase.Ended)
                 {
-                    // Dropping to one finger clears the baselines, so the next two-finger gesture
-                    // does not jump.
+                    // The last finger lifting clears the baselines too.
                     OnePointUp();
                 }
             }
             //双点触控操作
             else if (Input.touchCount >= 2)
             {
-                // Only the second touch ending is checked here; the first touch ending is handled
-                // once the count drops to one.
-                TwoPointUpdate((Vector3)Input.GetTouch(0).position, (Vector3)Input.GetTouch(1).position, (Input.GetTouch(1).phase == TouchPhase.Ended));
+                // Either touch of the pair ending clears the baselines, so the next two-finger
+                // gesture does not start from the old distance, angle and position.
+                TwoPointUpdate((Vector3)Input.GetTouch(0).position, (Vector3)Input.GetTouch(1).position, (Input.GetTouch(0).phase == TouchPhase.Ended || Input.GetTouch(1).phase == TouchPhase.Ended));
             }
         }
         
