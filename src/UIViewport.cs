@@ -38,10 +38,14 @@ public class UIViewport : MonoBehaviour
 
         float size = fullSize * rect.height;
 
-        // Writes only when the rect changes, so an unchanged camera is left untouched.
+        // Writes only when the rect or size changes, so an unchanged camera is left untouched.
         if (rect != mCam.rect)
         {
             mCam.rect = rect;
+        }
+        if (size != mCam.orthographicSize)
+        {
+            mCam.orthographicSize = size;
         }
     }
 }

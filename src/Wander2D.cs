@@ -171,8 +171,8 @@ public class Wander2D : MonoBehaviour
             Vector2 pos = trans.position;
             if (limitFullScreen)
             {
-                // The edge points come from the main camera at viewport depth 0, which is the near
-                // plane for a perspective camera.
+                // The edge points come from the main camera at the object's depth, so a
+                // perspective camera gives the screen's edges on the object's plane.
                 if (pos.x < ScreenWorldSides[0].x)
                 {
                     radian = 0;
@@ -291,10 +291,12 @@ public class Wander2D : MonoBehaviour
                 return corners;
             }
 
-            corners[0] = Camera.main.ViewportToWorldPoint(new Vector3(0, 0.5f, 0));
-            corners[1] = Camera.main.ViewportToWorldPoint(new Vector3(0.5f, 1, 0));
-            corners[2] = Camera.main.ViewportToWorldPoint(new Vector3(1, 0.5f, 0));
-            corners[3] = Camera.main.ViewportToWorldPoint(new Vector3(0.5f, 0, 0));
+            // 视口深度取物体到摄影机的距离（物体在 XY 平面上漫游）
+            float depth = trans.position.z - Camera.main.transform.position.z;
+            corners[0] = Camera.main.ViewportToWorldPoint(new Vector3(0, 0.5f, depth));
+            corners[1] = Camera.main.ViewportToWorldPoint(new Vector3(0.5f, 1, depth));
+            corners[2] = Camera.main.ViewportToWorldPoint(new Vector3(1, 0.5f, depth));
+            corners[3] = Camera.main.ViewportToWorldPoint(new Vector3(0.5f, 0, depth));
             return corners;
         }
     }
