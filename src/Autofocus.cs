@@ -11,6 +11,16 @@ public class Autofocus : MonoBehaviour
         VuforiaBehaviour.Instance.RegisterOnPauseCallback(OnPaused);
     }
 
+    void OnDestroy()
+    {
+        // 销毁时注销回调，Vuforia 不再回调这个组件
+        if (VuforiaBehaviour.Instance)
+        {
+            VuforiaBehaviour.Instance.UnregisterVuforiaStartedCallback(OnVuforiaStarted);
+            VuforiaBehaviour.Instance.UnregisterOnPauseCallback(OnPaused);
+        }
+    }
+
     void Update()
     {
         // Autofocus while clicking

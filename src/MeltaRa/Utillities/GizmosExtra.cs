@@ -12,9 +12,10 @@ namespace MeltaRa.Utillities
         /// <param name="size">Size.</param>
         /// <param name="divisions">Divisions.</param>
         public static void GizmosDrawCircle(Vector3 position, Vector3 up, float size, int divisions) {
-            // Start from up scaled by size, turned 90° about world X, then swing it around up by
-            // 360/divisions per step; e.g. divisions 4 gives 90° steps, a square.
-            Vector3 other = Quaternion.Euler(90, 0, 0) * (up * (size));
+            // Start from world forward scaled by size, turned as world up turns onto up (so it is
+            // square to up), then swing it around up by 360/divisions per step; e.g. divisions 4
+            // gives 90° steps, a square.
+            Vector3 other = Quaternion.FromToRotation(Vector3.up, up) * (Vector3.forward * (size));
             // With divisions zero or negative the loop never runs, so nothing is drawn and no
             // division happens.
             for (int i = 0; i < divisions; i++) {

@@ -19,6 +19,19 @@ namespace UnityEngine
             return new Quaternion(axis.x * s, axis.y * s, axis.z * s, (float)Math.Cos(h));
         }
 
+        public static Quaternion FromToRotation(Vector3 fromDirection, Vector3 toDirection)
+        {
+            var f = fromDirection.normalized;
+            var h = (f + toDirection.normalized).normalized;
+            if (h == Vector3.zero)
+            {
+                var a = Vector3.Cross(f, Vector3.right);
+                return AngleAxis(180f, a == Vector3.zero ? Vector3.Cross(f, Vector3.up) : a);
+            }
+            var c = Vector3.Cross(f, h);
+            return new Quaternion(c.x, c.y, c.z, Vector3.Dot(f, h));
+        }
+
         public static Quaternion Euler(float x, float y, float z)
         {
             return AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);

@@ -38,6 +38,16 @@ namespace Vuforia
             mPauseCallbacks.Add(callback);
         }
 
+        public void UnregisterVuforiaStartedCallback(Action callback)
+        {
+            mStartedCallbacks.Remove(callback);
+        }
+
+        public void UnregisterOnPauseCallback(Action<bool> callback)
+        {
+            mPauseCallbacks.Remove(callback);
+        }
+
         void OnApplicationFocus(bool hasFocus)
         {
             foreach (Action<bool> a in mPauseCallbacks.ToArray()) a(!hasFocus);
