@@ -139,7 +139,19 @@ public class EntryTests
         PlayerPrefs.Save();
         Host.Boot("Entry", data);
         Assert.True(Host.Until(() => Host.Shows("\"授权失败!\"")));
+        Assert.True(Host.Until(() => Host.Shows("\"登录失败！\"")));
         Assert.DoesNotContain("panelStartGamePanel", Host.Screen());
+    }
+
+    [Fact]
+    public void SavedAccountWithoutPasswordIsRefused()
+    {
+        string data = LogIn();
+        PlayerPrefs.SetString("password", "");
+        PlayerPrefs.Save();
+        Host.Boot("Entry", data);
+        Assert.True(Host.Until(() => Host.Shows("\"登录失败！\"")));
+        Assert.True(Host.Shows("\"服务器错误!\""));
     }
 
     [Fact]

@@ -386,11 +386,21 @@ namespace Account
                         else
                         {
                             DialogAlert.Show(Resources.Load("Prefabs/UI/DialogAlert"), "提示", "服务器错误!");
+                            if (AuthSuccessAction != null)
+                            {
+                                AuthSuccessAction(false);
+                                AuthSuccessAction = null;
+                            }
                         }
                     }
                     catch
                     {
                         DialogAlert.Show(Resources.Load("Prefabs/UI/DialogAlert"), "提示", "服务器错误!");
+                        if (AuthSuccessAction != null)
+                        {
+                            AuthSuccessAction(false);
+                            AuthSuccessAction = null;
+                        }
                     }
                     break;
             }
@@ -446,11 +456,21 @@ namespace Account
                         else
                         {
                             DialogAlert.Show(Resources.Load("Prefabs/UI/DialogAlert"), "提示", "授权失败!");
+                            if (AuthSuccessAction != null)
+                            {
+                                AuthSuccessAction(false);
+                                AuthSuccessAction = null;
+                            }
                         }
                     }
                     catch
                     {
                         DialogAlert.Show(Resources.Load("Prefabs/UI/DialogAlert"), "提示", "授权失败!");
+                        if (AuthSuccessAction != null)
+                        {
+                            AuthSuccessAction(false);
+                            AuthSuccessAction = null;
+                        }
                     }
                     break;
             }
