@@ -117,6 +117,12 @@ public class PrizeDrawCard : MonoBehaviour
 
 	public void DoPrizeDraw()
 	{
+		// The hand is shown from Play until AnimEnd: a tap meanwhile would overwrite the stored result.
+		if (hand.gameObject.activeSelf)
+		{
+			return;
+		}
+
 		PanelPrizeDraw.instance.ShowGuideHand(false);
 
 		if (Account.AccountManager.Instance.LuckyDraw <= 0)

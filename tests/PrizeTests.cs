@@ -68,7 +68,9 @@ public class PrizeTests
     public void DrawWinsShowsCodeAndCopyHandsItToTheClaim()
     {
         var panel = Open(1);
-        var result = Draw();
+        Host.Do("press PrizeDrawCard DoPrizeDraw");
+        Assert.True(Host.Until(() => Host.Live<PrizeDrawCard>().hand.gameObject.activeSelf));
+        var result = Draw();   // tapped again while the hand plays: the draw stays the first one
         Assert.True(result.dialogSuccess.activeSelf);
         Assert.False(result.dialogLose.activeSelf);
         Assert.Equal("纪念T恤", result.prizeName.text);
