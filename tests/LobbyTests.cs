@@ -146,6 +146,10 @@ public class LobbyTests
         Host.Do("press UI.PanelRanking ShowWinningRanking");
         Assert.True(Host.Until(() => panel.valueText.text == "胜场"));
         Assert.Equal("BBBBBB0 场", panel.itemMySelf.nameText.text + panel.itemMySelf.valueText.text);
+        Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:1");   // the server can't be reached
+        Host.Do("press UI.PanelRanking ShowPointRanking");
+        Assert.True(Host.Until(() => !Host.Shows("PanelWait")));
+        Assert.Equal("胜场", panel.valueText.text);
         Host.Do("press UI.PanelRanking Close");
         Assert.Null(Host.Live<PanelRanking>());
     }

@@ -60,14 +60,18 @@ namespace UI
 		public void ShowLevelRanking()
 		{
 			PanelWait.Show();
-			// Every tab shows PanelWait, and its callback must hide it. The callbacks ignore
-			// success and render whatever JSON AccountManager holds.
+			// Every tab shows PanelWait, and its callback must hide it. A failed request leaves the
+			// shown tab as it was.
 			AccountManager.Instance.GetLevelRanking(ChangeLevelRanking);
 		}
 
 		void ChangeLevelRanking(bool success)
 		{
 			PanelWait.Hide();
+			if (!success)
+			{
+				return;
+			}
 
 			ShowRanking(1);
 
@@ -90,6 +94,10 @@ namespace UI
 		void ChangeWinningRanking(bool success)
 		{
 			PanelWait.Hide();
+			if (!success)
+			{
+				return;
+			}
 
 			ShowRanking(2);
 
@@ -111,6 +119,10 @@ namespace UI
 		void ChangePointRanking(bool success)
 		{
 			PanelWait.Hide();
+			if (!success)
+			{
+				return;
+			}
 
 			ShowRanking(3);
 
