@@ -237,13 +237,13 @@ namespace UI
 				value = AccountManager.Instance.Point + string.Empty;
 			}
 
-			// If the player's avatar URL matches a listed row, that row's position overrides the
+			// If the player's openid matches a listed row, that row's position overrides the
 			// server's myRanking. A later match wins over an earlier one.
 			int myIndex = 0;
 			for (int i = 0; i < rankingCount; i++)
 			{
 				JsonData data = rankingResult[i];
-				if (AccountManager.Instance.HeadImgUrl.Equals(data["headimgurl"].ToString()))
+				if (AccountManager.Instance.OpenId.Equals(data["openid"].ToString()))
 				{
 					myIndex = i + 1;
 				}
