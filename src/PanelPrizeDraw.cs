@@ -52,6 +52,11 @@ public class PanelPrizeDraw : MonoBehaviour
 		// mPhotosLoader is created in Start, so destroying the panel before Start has run leaves
 		// it null here.
 		mPhotosLoader.Destroy();
+		// The scanner canvas is a root object of its own and goes with the panel.
+		if (mCanvasScan)
+		{
+			Destroy(mCanvasScan.gameObject);
+		}
 	}
 
 	void Start()
