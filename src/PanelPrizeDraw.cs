@@ -287,18 +287,25 @@ public class PanelPrizeDraw : MonoBehaviour
 				break;
 
 			case Http.ResultType.Success:
-				// A missing errcode or errmsg field throws here, because this case has no
-				// try/catch.
-				JsonData jo = JsonDb.Parse(result);
-				int errcode = (int)jo["errcode"];
-				if (errcode == 0)
+				// A reply that is not JSON or lacks errcode or errmsg shows the JSON error dialog and
+				// lets the user scan again.
+				try
 				{
-					//需要重新拉取用户信息
-					AccountManager.Instance.GetUserInfoFromFancyServer(GetUserInfoCallback);
+					JsonData jo = JsonDb.Parse(result);
+					int errcode = (int)jo["errcode"];
+					if (errcode == 0)
+					{
+						//需要重新拉取用户信息
+						AccountManager.Instance.GetUserInfoFromFancyServer(GetUserInfoCallback);
+					}
+					else
+					{
+						DialogAlert.Show(Resources.Load("Prefabs/UI/DialogAlert"), "提示", (string)jo["errmsg"], ResetScanCamera);
+					}
 				}
-				else
+				catch
 				{
-					DialogAlert.Show(Resources.Load("Prefabs/UI/DialogAlert"), "提示", (string)jo["errmsg"], ResetScanCamera);
+					DialogAlert.Show(Resources.Load("Prefabs/UI/DialogAlert"), "提示", "Json解析错误!", ResetScanCamera);
 				}
 
 				break;
