@@ -6,7 +6,7 @@ using UnityEngine;
 
 namespace Notice
 {
-    public class NoticeManager : MonoBehaviour
+    public class NoticeManager
     {
         private static NoticeManager instance;
 
