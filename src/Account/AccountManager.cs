@@ -256,6 +256,9 @@ namespace Account
                     break;
             }
 
+            openId = null;
+            password = null;
+            token = null;
             userInfoFromFancyServer = null;
         }
 
