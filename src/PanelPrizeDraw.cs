@@ -35,7 +35,7 @@ public class PanelPrizeDraw : MonoBehaviour
 
 	/// <summary>
 	/// Fallback bearer token. ReadPrizeListFromServer overwrites it with the account token when one
-	/// exists, and PrizeDrawCard reads it for its own requests.
+	/// exists, log out clears it, and PrizeDrawCard reads it for its own requests.
 	/// </summary>
 	public static string Token = "YOUR_JWT_TOKEN";
 

@@ -259,6 +259,8 @@ namespace Account
             openId = null;
             password = null;
             token = null;
+            // 抽奖面板保存的Token副本也一并清除
+            PanelPrizeDraw.Token = null;
             userInfoFromFancyServer = null;
         }
 
