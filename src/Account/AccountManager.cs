@@ -256,6 +256,11 @@ namespace Account
                     break;
             }
 
+            openId = null;
+            password = null;
+            token = null;
+            // 抽奖面板保存的Token副本也一并清除
+            PanelPrizeDraw.Token = null;
             userInfoFromFancyServer = null;
         }
 
@@ -386,11 +391,21 @@ namespace Account
                         else
                         {
                             DialogAlert.Show(Resources.Load("Prefabs/UI/DialogAlert"), "提示", "服务器错误!");
+                            if (AuthSuccessAction != null)
+                            {
+                                AuthSuccessAction(false);
+                                AuthSuccessAction = null;
+                            }
                         }
                     }
                     catch
                     {
                         DialogAlert.Show(Resources.Load("Prefabs/UI/DialogAlert"), "提示", "服务器错误!");
+                        if (AuthSuccessAction != null)
+                        {
+                            AuthSuccessAction(false);
+                            AuthSuccessAction = null;
+                        }
                     }
                     break;
             }
@@ -446,11 +461,21 @@ namespace Account
                         else
                         {
                             DialogAlert.Show(Resources.Load("Prefabs/UI/DialogAlert"), "提示", "授权失败!");
+                            if (AuthSuccessAction != null)
+                            {
+                                AuthSuccessAction(false);
+                                AuthSuccessAction = null;
+                            }
                         }
                     }
                     catch
                     {
                         DialogAlert.Show(Resources.Load("Prefabs/UI/DialogAlert"), "提示", "授权失败!");
+                        if (AuthSuccessAction != null)
+                        {
+                            AuthSuccessAction(false);
+                            AuthSuccessAction = null;
+                        }
                     }
                     break;
             }

@@ -60,14 +60,18 @@ namespace UI
 		public void ShowLevelRanking()
 		{
 			PanelWait.Show();
-			// Every tab shows PanelWait, and its callback must hide it. The callbacks ignore
-			// success and render whatever JSON AccountManager holds.
+			// Every tab shows PanelWait, and its callback must hide it. A failed request leaves the
+			// shown tab as it was.
 			AccountManager.Instance.GetLevelRanking(ChangeLevelRanking);
 		}
 
 		void ChangeLevelRanking(bool success)
 		{
 			PanelWait.Hide();
+			if (!success)
+			{
+				return;
+			}
 
 			ShowRanking(1);
 
@@ -90,6 +94,10 @@ namespace UI
 		void ChangeWinningRanking(bool success)
 		{
 			PanelWait.Hide();
+			if (!success)
+			{
+				return;
+			}
 
 			ShowRanking(2);
 
@@ -111,6 +119,10 @@ namespace UI
 		void ChangePointRanking(bool success)
 		{
 			PanelWait.Hide();
+			if (!success)
+			{
+				return;
+			}
 
 			ShowRanking(3);
 
@@ -225,13 +237,13 @@ namespace UI
 				value = AccountManager.Instance.Point + string.Empty;
 			}
 
-			// If the player's avatar URL matches a listed row, that row's position overrides the
+			// If the player's openid matches a listed row, that row's position overrides the
 			// server's myRanking. A later match wins over an earlier one.
 			int myIndex = 0;
 			for (int i = 0; i < rankingCount; i++)
 			{
 				JsonData data = rankingResult[i];
-				if (AccountManager.Instance.HeadImgUrl.Equals(data["headimgurl"].ToString()))
+				if (AccountManager.Instance.OpenId.Equals(data["openid"].ToString()))
 				{
 					myIndex = i + 1;
 				}
