@@ -171,6 +171,35 @@ public class ActorTestTests : IDisposable
         Assert.False(finished);
     }
 
+    // The fighters' table as tables are ordinarily written, whole numbers (HP 520, not 520.0): the fighter takes its row.
+    [Fact]
+    public void WholeNumbersInTheTableAreRead()
+    {
+        var root = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+        while (!Directory.Exists(Path.Combine(root.FullName, "Resources"))) root = root.Parent;
+        string from = Path.Combine(root.FullName, "Resources"), to = Path.Combine(Path.GetTempPath(), "game-res-" + Guid.NewGuid().ToString("N"));
+        foreach (var f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(to + f.Substring(from.Length)));
+            File.Copy(f, to + f.Substring(from.Length));
+        }
+        File.WriteAllText(Path.Combine(to, "Configs/ActorCards.json"), File.ReadAllText(Path.Combine(from, "Configs/ActorCards.json")).Replace(".0", ""));
+        var tables = typeof(Res.ResManager).GetField("instance", Any);
+        Environment.SetEnvironmentVariable("UNITY_RESOURCES", to);
+        tables.SetValue(null, null);
+        try
+        {
+            Fight();
+            Assert.Equal(new[] { "520", "80", "30", "10" }, new[] { "HP", "Atk", "Def", "Rec" }.Select(r => Shown("local", r)));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("UNITY_RESOURCES", null);
+            tables.SetValue(null, null);
+            Directory.Delete(to, true);
+        }
+    }
+
     // One skill (2001), forever (2002), my round end (2004), enemy round end (2007): the buff shows on its row and in the stat.
     [Theory]
     [InlineData("2001", "Atk", false, false)]

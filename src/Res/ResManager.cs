@@ -177,13 +177,13 @@ namespace Res
         }
 
         /// <summary>
-        /// Returns an int rather than a float. JSON null gives 0 and fractions truncate toward
-        /// zero, so 12.7 becomes 12 and -1.5 becomes -1.
+        /// Returns an int rather than a float. JSON null gives 0, a whole number (520) is read as
+        /// written, and fractions truncate toward zero, so 12.7 becomes 12 and -1.5 becomes -1.
         /// </summary>
         private int GetFloatFromJsonData(JsonData skillData, string key)
         {
             var jsonvalue = skillData[key];
-            return jsonvalue == null ? 0 : (int)(double)jsonvalue;
+            return jsonvalue == null ? 0 : jsonvalue.IsInt ? (int)jsonvalue : (int)(double)jsonvalue;
         }
     }
 }
