@@ -281,7 +281,8 @@ public class HostBroadcast : MonoBehaviour
         {
             socketListen = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
         }
-        socketListen.ReceiveBufferSize = 256;
+        // Room for the announcements of many rooms at once (each a few hundred bytes).
+        socketListen.ReceiveBufferSize = 8192;
         IPEndPoint iepListen = new IPEndPoint(IPAddress.Any, port);
         try
         {
@@ -347,8 +348,12 @@ public class HostBroadcast : MonoBehaviour
                     }
                     catch { }
                 }
-                // Waits 500 ms between receives, which is half the broadcast interval.
-                Thread.Sleep(broadcastInterval * 500);
+                else
+                {
+                    // Waits 500 ms while not listening. A receive blocks until the next datagram,
+                    // so every announcement is read as it comes.
+                    Thread.Sleep(broadcastInterval * 500);
+                }
             }
             socketListen.Close();
         }

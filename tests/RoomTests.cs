@@ -198,17 +198,22 @@ public class RoomTests
 
     static string Slot(string actor, string field, string text) { return actor + "/" + field + " \"" + text + "\""; }
 
+    // Three rooms announce each second: the listener keeps all three listed.
     [LanFact]
-    public void RoomsAnnouncedByTwoHostsAreListedAndDropOutWhenTheirHostLeaves()
+    public void RoomsAnnouncedByThreeHostsAreListedAndDropOutWhenTheirHostLeaves()
     {
-        using (var lan = new Lan("阿明", "小红", "老王"))
+        using (var lan = new Lan("阿明", "小红", "老王", "小李"))
         {
-            var p = lan.Players; Player a = p[0], b = p[1], c = p[2];
+            var p = lan.Players; Player a = p[0], b = p[1], c = p[2], d = p[3];
             lan.ToRoomList();
             Assert.Contains("/RoomList/remind", b.Screen);
-            a.Send("press UI.SceneRoom CreateRoom");
-            c.Send("press UI.SceneRoom CreateRoom");
-            lan.Until(() => b.Shows("\"阿明的房间\"") && b.Shows("\"老王的房间\"") && a.Shows(InRoom), "two rooms listed", a, b, c);
+            foreach (var host in new[] { a, c, d }) host.Send("press UI.SceneRoom CreateRoom");
+            Func<bool> three = () => b.Shows("\"阿明的房间\"") && b.Shows("\"老王的房间\"") && b.Shows("\"小李的房间\"");
+            lan.Until(() => three() && a.Shows(InRoom), "three rooms listed", a, b, c, d);
+            b.Send("wait 3");
+            b.Ask();
+            b.Take();
+            Assert.True(three(), "three rooms still listed\n" + b.Screen);
             Assert.Contains("/RoomItem/size \"1/2\"", b.Screen);
             Assert.Contains("/RoomItem(Clone)/size \"1/2\"", b.Screen);
             Assert.DoesNotContain("/RoomList/remind", b.Screen);
@@ -218,7 +223,7 @@ public class RoomTests
             Assert.Contains(Slot("actorB", "stateText", "等待加入"), a.Screen);
 
             a.Send("press UI.PanelInRoom Back");
-            lan.Until(() => !b.Shows("阿明的房间") && b.Shows("老王的房间") && a.Shows("老王的房间"), "a's room gone, a lists c's", a, b, c);
+            lan.Until(() => !b.Shows("阿明的房间") && b.Shows("老王的房间") && b.Shows("小李的房间") && a.Shows("老王的房间"), "a's room gone, a lists c's", a, b, c);
             Assert.Contains(List, a.Screen);
 
             b.Send("press UI.PanelRoomList Back");
