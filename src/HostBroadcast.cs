@@ -117,23 +117,28 @@ public class HostBroadcast : MonoBehaviour
         // Entries only age while listening, so a broadcasting host does not change its list.
         if (canListen)
         {
-            for (int i = 0; i < hostList.Count; i++)
+            // The listen thread adds, refreshes and removes hosts too, so the list is touched
+            // under its lock.
+            lock (hostList)
             {
-                Host host = hostList[i];
-                host.time -= Time.deltaTime;
-                if (host.time <= 0)
+                for (int i = 0; i < hostList.Count; i++)
                 {
-                    hostList.Remove(host);
-                    // At most one expired host is removed per frame.
-                    break;
+                    Host host = hostList[i];
+                    host.time -= Time.deltaTime;
+                    if (host.time <= 0)
+                    {
+                        hostList.Remove(host);
+                        // At most one expired host is removed per frame.
+                        break;
+                    }
                 }
-            }
 
-            // Only a change in list size fires the callback. An entry refreshed in place does not.
-            if (hostListLeng != Instance.hostList.Count)
-            {
-                hostListLeng = Instance.hostList.Count;
-                RequestHostListCallback();
+                // Only a change in list size fires the callback. An entry refreshed in place does not.
+                if (hostListLeng != Instance.hostList.Count)
+                {
+                    hostListLeng = Instance.hostList.Count;
+                    RequestHostListCallback();
+                }
             }
         }
     }
@@ -307,39 +312,42 @@ public class HostBroadcast : MonoBehaviour
                                 UnityEngine.Debug.Log("Receive: " + i + " : " + str);
                                 Host thisHost = JsonDb.Parse<Host>(str);
 
-                                Host theSameIPHost = GetHostFormListByIP(thisHost.ip);
-
-                                if (thisHost.active)
+                                lock (hostList)
                                 {
-                                    thisHost.time = hostActiveTime;
-                                    if (theSameIPHost != null)//refresh
+                                    Host theSameIPHost = GetHostFormListByIP(thisHost.ip);
+
+                                    if (thisHost.active)
                                     {
-                                        SetHostToList(thisHost);
-                                    }
-                                    else
-                                    {
-                                        // In the editor this device's own announcement is kept, so
-                                        // hosting and listening can be tested on one machine.
-                                        if (isEditor)//edittor模式
+                                        thisHost.time = hostActiveTime;
+                                        if (theSameIPHost != null)//refresh
                                         {
-                                            hostList.Add(thisHost);
+                                            SetHostToList(thisHost);
                                         }
                                         else
                                         {
-                                            if (!thisHost.ip.Equals(localIP))
+                                            // In the editor this device's own announcement is kept, so
+                                            // hosting and listening can be tested on one machine.
+                                            if (isEditor)//edittor模式
                                             {
                                                 hostList.Add(thisHost);
                                             }
+                                            else
+                                            {
+                                                if (!thisHost.ip.Equals(localIP))
+                                                {
+                                                    hostList.Add(thisHost);
+                                                }
+                                            }
                                         }
                                     }
-                                }
-                                else
-                                {
-                                    // An inactive announcement removes the host with that ip, if
-                                    // it is listed.
-                                    if (theSameIPHost != null)
+                                    else
                                     {
-                                        hostList.Remove(theSameIPHost);
+                                        // An inactive announcement removes the host with that ip, if
+                                        // it is listed.
+                                        if (theSameIPHost != null)
+                                        {
+                                            hostList.Remove(theSameIPHost);
+                                        }
                                     }
                                 }
                             }
