@@ -163,8 +163,13 @@ public class HostBroadcast : MonoBehaviour
         isBroadcasting = true;
         canBroadcastThreadRun = true;
         // The coroutine is started by name so it can be stopped by name. Stopping it first keeps
-        // only one broadcast loop running.
+        // only one broadcast loop running; a stopped loop does not close its socket, so it is
+        // closed here.
         StopCoroutine("BroadcastThread");
+        if (socketBroadcast != null)
+        {
+            socketBroadcast.Close();
+        }
         StartCoroutine("BroadcastThread");
     }
 
