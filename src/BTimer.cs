@@ -23,8 +23,9 @@ public class BTimer : MonoBehaviour
     // 调用计数器
     public void Invoke(float daley, Function function)
     {
-        // A zero delay runs the callback immediately, before Invoke returns.
-        if (daley == 0)
+        // A zero or negative delay (a time already past) runs the callback immediately, before
+        // Invoke returns.
+        if (daley <= 0)
         {
             function();
         }
@@ -40,7 +41,7 @@ public class BTimer : MonoBehaviour
     // 调用计数器，有参函数
     public void InvokeWithParams(float daley, ParamsFunction function, params object[] paramers)
     {
-        if (daley == 0)
+        if (daley <= 0)
         {
             function(paramers);
         }
