@@ -31,6 +31,10 @@ public class Bullet_DropDown : Bullet
             if (config.target)
             {
                 CreateHitEffectOnClient();
+                if (OnBulletHit != null)
+                {
+                    OnBulletHit();
+                }
             }
             Destroy(gameObject, 0.2f);
         }
