@@ -115,7 +115,7 @@ public class BUNetManager : MonoBehaviour
 
     /// <summary>
     /// Requires a client from CreateLanHost or ConnectToLanHost. Each call takes the next
-    /// controller id: 0 for the first local player, then 1, and so on.
+    /// controller id: 0 for the first local player of a connection, then 1, and so on.
     /// </summary>
     public void CreateLocalPlayer(string prefabPath, Vector3 pos, Quaternion rotation)
     {
@@ -523,6 +523,8 @@ public class BUNetManager : MonoBehaviour
             client.Disconnect();
             client.Shutdown();
             client = null;
+            // The next connection's first local player takes controller id 0 again.
+            localPlayerControlId = 0;
         }
         // This runs even when there is no client, clearing any spawned objects left in the scene.
         ClientScene.DestroyAllClientObjects();
