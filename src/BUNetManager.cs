@@ -473,6 +473,8 @@ public class BUNetManager : MonoBehaviour
         OnClientBeKickOut = BeKickOutCallback;
         this.ip = ip.Trim();
 #pragma warning disable 618
+        // A client left from a dropped connection (ClientTryReConnect) is stopped first.
+        StopClient();
         client = new NetworkClient();
         RegisterClientHandlers(true);
         client.Connect(this.ip, this.port);
