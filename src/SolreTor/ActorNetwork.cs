@@ -170,7 +170,8 @@ namespace SolreTor
         {
             if (hasAuthority)
             {
-                uint tmAttackerNetId = 1000;
+                // Spawned objects' net ids start at 1, so 0 finds no attacker.
+                uint tmAttackerNetId = 0;
                 if (attacker)
                 {
                     tmAttackerNetId = attacker.actorNetwork.netId.Value;
