@@ -79,9 +79,9 @@ public class UI_playerBattleInfo : MonoBehaviour
         // This is float division, so an hpMax of 0 gives infinity or NaN instead of throwing.
         _HP_BSlider.value = (float)hpCur / (float)hpMax;
         _actorHp_tx.text = hpCur.ToString();
-        atk = atk / 1000 > 1 ? 1000 : atk;
-        def = def / 1000 > 1 ? 1000 : def;
-        res = res / 1000 > 1 ? 1000 : res;
+        atk = atk > 1000 ? 1000 : atk;
+        def = def > 1000 ? 1000 : def;
+        res = res > 1000 ? 1000 : res;
         _actorAtk_tx.text = "攻击：" + atk.ToString();
         // The stat bars map 0..1000 onto fillAmount 0..1, so 500 fills half the bar.
         _atc_img.fillAmount = atk / 1000.0f;
