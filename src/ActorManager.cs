@@ -21,7 +21,7 @@ public class ActorManager : MonoBehaviour
         go.transform.SetParent(transform, false);
         go.transform.localPosition = Vector3.zero;
         go.transform.localEulerAngles = new Vector3(0, 0, 0);
-        go.transform.localScale =  new Vector3(0.142283f, 0.142283f, 0.142283f);
+        go.transform.localScale = Vector3.zero;
         BTween.Scale(go.transform, new Vector3(0.142283f, 0.142283f, 0.142283f), 2, BTween.EaseType.Linear);
 
         _currTrackable = trackable;
