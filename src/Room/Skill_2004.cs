@@ -394,8 +394,8 @@ namespace Room {
             }
         }
         /// <summary>
-        /// Spawns the hit particle on the target passed in, then applies damage through the target
-        /// field. The two normally match because both come from the same broadcast.
+        /// Spawns the hit particle on the target passed in, then applies damage to that same target,
+        /// even if the target field has changed since the hit was scheduled.
         /// </summary>
         private void SpawnNorAtkBodyEffectHit(object[] paramers)
         {
@@ -410,7 +410,7 @@ namespace Room {
                     GameObject hitEffect = Instantiate(effect.particle, target.HurtPos, Quaternion.identity);
                     Destroy(hitEffect, effect.lifeTime);
                 }
-                this.target.HurtOnClient(actor, hurtData);
+                target.HurtOnClient(actor, hurtData);
             }
         }
 
