@@ -42,7 +42,13 @@ public class EventManager {
 			List<Delegate> delegateList=eventBuffer[eventName];
 			// Count is read on every pass, so a listener added during dispatch is also called.
 			for (int i = 0; i < delegateList.Count; i++) {
-				delegateList[i].DynamicInvoke(new object[] { paramers });
+				Delegate callback=delegateList[i];
+				callback.DynamicInvoke(new object[] { paramers });
+				// A listener removed during the call (this one or an earlier one) shifts the list, so
+				// the index steps back and the next listener is not skipped.
+				if (i < delegateList.Count && delegateList[i] != callback) {
+					i--;
+				}
 			}
 		}
 	}
