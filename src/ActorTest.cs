@@ -50,6 +50,13 @@ public class ActorTest : MonoBehaviour
         EventManager.AddEventListener(EventNames.AddOrRemoveBuff, AddOrRemoveBuff);
     }
 
+    // Paired with the listeners added in Awake, so an unloaded scene leaves none behind.
+    void OnDestroy()
+    {
+        EventManager.RemoveEventListener(EventNames.OnActorPropertiesUpdate, OnActorPropertiesUpdate);
+        EventManager.RemoveEventListener(EventNames.AddOrRemoveBuff, AddOrRemoveBuff);
+    }
+
     void Start()
     {
         // A value of -1 lifts the per-frame profiler sample limit.
