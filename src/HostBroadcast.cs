@@ -117,23 +117,28 @@ public class HostBroadcast : MonoBehaviour
         // Entries only age while listening, so a broadcasting host does not change its list.
         if (canListen)
         {
-            for (int i = 0; i < hostList.Count; i++)
+            // The listen thread adds, refreshes and removes hosts too, so the list is touched
+            // under its lock.
+            lock (hostList)
             {
-                Host host = hostList[i];
-                host.time -= Time.deltaTime;
-                if (host.time <= 0)
+                for (int i = 0; i < hostList.Count; i++)
                 {
-                    hostList.Remove(host);
-                    // At most one expired host is removed per frame.
-                    break;
+                    Host host = hostList[i];
+                    host.time -= Time.deltaTime;
+                    if (host.time <= 0)
+                    {
+                        hostList.Remove(host);
+                        // At most one expired host is removed per frame.
+                        break;
+                    }
                 }
-            }
 
-            // Only a change in list size fires the callback. An entry refreshed in place does not.
-            if (hostListLeng != Instance.hostList.Count)
-            {
-                hostListLeng = Instance.hostList.Count;
-                RequestHostListCallback();
+                // Only a change in list size fires the callback. An entry refreshed in place does not.
+                if (hostListLeng != Instance.hostList.Count)
+                {
+                    hostListLeng = Instance.hostList.Count;
+                    RequestHostListCallback();
+                }
             }
         }
     }
@@ -158,8 +163,13 @@ public class HostBroadcast : MonoBehaviour
         isBroadcasting = true;
         canBroadcastThreadRun = true;
         // The coroutine is started by name so it can be stopped by name. Stopping it first keeps
-        // only one broadcast loop running.
+        // only one broadcast loop running; a stopped loop does not close its socket, so it is
+        // closed here.
         StopCoroutine("BroadcastThread");
+        if (socketBroadcast != null)
+        {
+            socketBroadcast.Close();
+        }
         StartCoroutine("BroadcastThread");
     }
 
@@ -281,7 +291,8 @@ public class HostBroadcast : MonoBehaviour
         {
             socketListen = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
         }
-        socketListen.ReceiveBufferSize = 256;
+        // Room for the announcements of many rooms at once (each a few hundred bytes).
+        socketListen.ReceiveBufferSize = 8192;
         IPEndPoint iepListen = new IPEndPoint(IPAddress.Any, port);
         try
         {
@@ -306,39 +317,42 @@ public class HostBroadcast : MonoBehaviour
                                 UnityEngine.Debug.Log("Receive: " + i + " : " + str);
                                 Host thisHost = JsonDb.Parse<Host>(str);
 
-                                Host theSameIPHost = GetHostFormListByIP(thisHost.ip);
-
-                                if (thisHost.active)
+                                lock (hostList)
                                 {
-                                    thisHost.time = hostActiveTime;
-                                    if (theSameIPHost != null)//refresh
+                                    Host theSameIPHost = GetHostFormListByIP(thisHost.ip);
+
+                                    if (thisHost.active)
                                     {
-                                        SetHostToList(thisHost);
-                                    }
-                                    else
-                                    {
-                                        // In the editor this device's own announcement is kept, so
-                                        // hosting and listening can be tested on one machine.
-                                        if (isEditor)//edittor模式
+                                        thisHost.time = hostActiveTime;
+                                        if (theSameIPHost != null)//refresh
                                         {
-                                            hostList.Add(thisHost);
+                                            SetHostToList(thisHost);
                                         }
                                         else
                                         {
-                                            if (!thisHost.ip.Equals(localIP))
+                                            // In the editor this device's own announcement is kept, so
+                                            // hosting and listening can be tested on one machine.
+                                            if (isEditor)//edittor模式
                                             {
                                                 hostList.Add(thisHost);
                                             }
+                                            else
+                                            {
+                                                if (!thisHost.ip.Equals(localIP))
+                                                {
+                                                    hostList.Add(thisHost);
+                                                }
+                                            }
                                         }
                                     }
-                                }
-                                else
-                                {
-                                    // An inactive announcement removes the host with that ip, if
-                                    // it is listed.
-                                    if (theSameIPHost != null)
+                                    else
                                     {
-                                        hostList.Remove(theSameIPHost);
+                                        // An inactive announcement removes the host with that ip, if
+                                        // it is listed.
+                                        if (theSameIPHost != null)
+                                        {
+                                            hostList.Remove(theSameIPHost);
+                                        }
                                     }
                                 }
                             }
@@ -347,8 +361,12 @@ public class HostBroadcast : MonoBehaviour
                     }
                     catch { }
                 }
-                // Waits 500 ms between receives, which is half the broadcast interval.
-                Thread.Sleep(broadcastInterval * 500);
+                else
+                {
+                    // Waits 500 ms while not listening. A receive blocks until the next datagram,
+                    // so every announcement is read as it comes.
+                    Thread.Sleep(broadcastInterval * 500);
+                }
             }
             socketListen.Close();
         }
