@@ -811,18 +811,18 @@ namespace Account
                 return;
             }
 
-            DayLoginData ddDddd = new DayLoginData();
-            ddDddd.transaction_no = System.DateTime.Now.ToString("yyyyMMddHHmmssfff") + Random.Range(0, 10) + Random.Range(0, 10);
-            ddDddd.action = action.ToString();
-            ddDddd.user_id = UserId;
-            ddDddd.date = System.DateTime.Now.ToString("yyyyMMdd");
+            DayLoginData rewardData = new DayLoginData();
+            rewardData.transaction_no = System.DateTime.Now.ToString("yyyyMMddHHmmssfff") + Random.Range(0, 10) + Random.Range(0, 10);
+            rewardData.action = action.ToString();
+            rewardData.user_id = UserId;
+            rewardData.date = System.DateTime.Now.ToString("yyyyMMdd");
 
-            string plain = JsonDb.Parse(ddDddd);
-            string compiled = Fancy.RSA.EncryptedBase64WithPublicPem(plain,
+            string plain = JsonDb.Parse(rewardData);
+            string rsaData = Fancy.RSA.EncryptedBase64WithPublicPem(plain,
             "-----BEGIN PUBLIC KEY-----\r\nMIGfMA0GCSqGSIb3DQEBAQUAA4GNADCBiQKBgQCjt4N3/oPqjAKcdAmOYAw3jgDW\r\n1KcwGivA1/eU9+Uuruow26jTTLW3GWTYbI6PKij88kWjEpG9tyemGggi13UsJiD0\r\noUrBx34CfYyM+5XMSEYhCvwG9HBjd0Sn8oKGTl0ZQHQYwBJdnYCrJBAnJgvIhp8Q\r\naXrgZIuS0Ltt+pvCkwIDAQAB\r\n-----END PUBLIC KEY-----");
-            Debug.Log("rsaData:" + compiled);
+            Debug.Log("rsaData:" + rsaData);
             Dictionary<string, string> up = new Dictionary<string, string>();
-            up.Add("data", compiled);
+            up.Add("data", rsaData);
 
             Dictionary<string, string> header = new Dictionary<string, string>();
             header.Add("Authorization", "Bearer " + token);
@@ -874,19 +874,19 @@ namespace Account
             {
                 rewardPoint = 0;
                 // 点数代码
-                DayLoginData ddDddd = new DayLoginData();
-                ddDddd.transaction_no = System.DateTime.Now.ToString("yyyyMMddHHmmssfff") + Random.Range(0, 10) + Random.Range(0, 10);
-                ddDddd.action = CheckRewardAction.day_login.ToString();
-                ddDddd.user_id = UserId;
-                ddDddd.date = System.DateTime.Now.ToString("yyyyMMdd");
+                DayLoginData rewardData = new DayLoginData();
+                rewardData.transaction_no = System.DateTime.Now.ToString("yyyyMMddHHmmssfff") + Random.Range(0, 10) + Random.Range(0, 10);
+                rewardData.action = CheckRewardAction.day_login.ToString();
+                rewardData.user_id = UserId;
+                rewardData.date = System.DateTime.Now.ToString("yyyyMMdd");
 
-                string plain = JsonDb.Parse(ddDddd);
+                string plain = JsonDb.Parse(rewardData);
 
-                string compiled = Fancy.RSA.EncryptedBase64WithPublicPem(plain,
+                string rsaData = Fancy.RSA.EncryptedBase64WithPublicPem(plain,
                 "-----BEGIN PUBLIC KEY-----\r\nMIGfMA0GCSqGSIb3DQEBAQUAA4GNADCBiQKBgQCjt4N3/oPqjAKcdAmOYAw3jgDW\r\n1KcwGivA1/eU9+Uuruow26jTTLW3GWTYbI6PKij88kWjEpG9tyemGggi13UsJiD0\r\noUrBx34CfYyM+5XMSEYhCvwG9HBjd0Sn8oKGTl0ZQHQYwBJdnYCrJBAnJgvIhp8Q\r\naXrgZIuS0Ltt+pvCkwIDAQAB\r\n-----END PUBLIC KEY-----");
 
                 Dictionary<string, string> up = new Dictionary<string, string>();
-                up.Add("data", compiled);
+                up.Add("data", rsaData);
 
                 Dictionary<string, string> header = new Dictionary<string, string>();
                 header.Add("Authorization", "Bearer " + token);
@@ -914,18 +914,18 @@ namespace Account
 
                     rewardExp = 0;
                     //经验代码
-                    DayLoginData ddDddd = new DayLoginData();
-                    ddDddd.transaction_no = System.DateTime.Now.ToString("yyyyMMddHHmmssfff") + Random.Range(0, 10) + Random.Range(0, 10);
-                    ddDddd.action = CheckRewardAction.day_login.ToString();
-                    ddDddd.user_id = UserId;
-                    ddDddd.date = System.DateTime.Now.ToString("yyyyMMdd");
+                    DayLoginData rewardData = new DayLoginData();
+                    rewardData.transaction_no = System.DateTime.Now.ToString("yyyyMMddHHmmssfff") + Random.Range(0, 10) + Random.Range(0, 10);
+                    rewardData.action = CheckRewardAction.day_login.ToString();
+                    rewardData.user_id = UserId;
+                    rewardData.date = System.DateTime.Now.ToString("yyyyMMdd");
 
-                    string plain = JsonDb.Parse(ddDddd);
-                    string compiled = Fancy.RSA.EncryptedBase64WithPublicPem(plain,
+                    string plain = JsonDb.Parse(rewardData);
+                    string rsaData = Fancy.RSA.EncryptedBase64WithPublicPem(plain,
                     "-----BEGIN PUBLIC KEY-----\r\nMIGfMA0GCSqGSIb3DQEBAQUAA4GNADCBiQKBgQCjt4N3/oPqjAKcdAmOYAw3jgDW\r\n1KcwGivA1/eU9+Uuruow26jTTLW3GWTYbI6PKij88kWjEpG9tyemGggi13UsJiD0\r\noUrBx34CfYyM+5XMSEYhCvwG9HBjd0Sn8oKGTl0ZQHQYwBJdnYCrJBAnJgvIhp8Q\r\naXrgZIuS0Ltt+pvCkwIDAQAB\r\n-----END PUBLIC KEY-----");
-                    Debug.Log("rsaData:" + compiled);
+                    Debug.Log("rsaData:" + rsaData);
                     Dictionary<string, string> up = new Dictionary<string, string>();
-                    up.Add("data", compiled);
+                    up.Add("data", rsaData);
 
                     Dictionary<string, string> header = new Dictionary<string, string>();
                     header.Add("Authorization", "Bearer " + token);
