@@ -225,12 +225,12 @@ namespace UI
         {
             string spriteName = bigImage.sprite.name;
             int index = int.Parse(spriteName);
-            string prevSpere = (index - 1).ToString();
+            string prevName = (index - 1).ToString();
 
             //替换最后一组文字
-            string prevSpprite = currBigImagePath.Replace(bigImage.sprite.name, prevSpere);
+            string prevPath = currBigImagePath.Replace(bigImage.sprite.name, prevName);
 
-            ShowHandBookBig(prevSpprite,false);
+            ShowHandBookBig(prevPath,false);
         }
 
         /// <summary>
@@ -240,12 +240,12 @@ namespace UI
         {
             string spriteName = bigImage.sprite.name;
             int index = int.Parse(spriteName);
-            string prevSpere = (index + 1).ToString();
+            string nextName = (index + 1).ToString();
 
             //替换最后一组文字
-            string prevSpprite = currBigImagePath.Replace(bigImage.sprite.name, prevSpere);
+            string nextPath = currBigImagePath.Replace(bigImage.sprite.name, nextName);
 
-            ShowHandBookBig(prevSpprite,false);
+            ShowHandBookBig(nextPath,false);
         }
 
         public void Close()
