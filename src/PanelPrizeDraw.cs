@@ -95,7 +95,7 @@ public class PanelPrizeDraw : MonoBehaviour
 		PanelWait.Show();
 
 		Http.Get("http://www.prize-server.example:8028//api/prizes/get_all_gifts"
-			, headers, new Http.HttpCallback(ReadPrizeListCallback));
+			, headers, ReadPrizeListCallback);
 	}
 
 	void ReadPrizeListCallback(Http.ResultType resultType, string result)
@@ -269,7 +269,7 @@ public class PanelPrizeDraw : MonoBehaviour
 			{ "Authorization", "Bearer " + token }
 		};
 
-		Http.Post("http://www.prize-server.example:8028//api/users/get_draw_times", form, headers, new Http.HttpCallback(ReadPrizeTimesCallback));
+		Http.Post("http://www.prize-server.example:8028//api/users/get_draw_times", form, headers, ReadPrizeTimesCallback);
 	}
 
 	void ReadPrizeTimesCallback(Http.ResultType resultType, string result)

@@ -137,7 +137,7 @@ public class PrizeDrawCard : MonoBehaviour
 
 		PanelWait.Show();
 		Http.Get("http://www.prize-server.example:8028//api/prizes"
-			, headers, new Http.HttpCallback(DoPrizeDrawCallback));
+			, headers, DoPrizeDrawCallback);
 	}
 
 	/// <summary>
