@@ -204,7 +204,7 @@ public class PanelPrizeDraw : MonoBehaviour
 
 		if (!mCanvasScan)
 		{
-			mCanvasScan = UnityEngine.Object.Instantiate<GameObject>(Resources.Load<GameObject>("Prefabs/UI/CanvasScan")).GetComponent<CanvasScan>();
+			mCanvasScan = Instantiate<GameObject>(Resources.Load<GameObject>("Prefabs/UI/CanvasScan")).GetComponent<CanvasScan>();
 			mCanvasScan.OnBtnBackClick = CloseCanvasScan;
 		}
 		else
