@@ -95,7 +95,7 @@ public class DialogPrizeDrawResult : MonoBehaviour
         // Destroy only takes effect at the end of the frame, so transform.parent is still valid on
         // the next lines.
         Destroy(gameObject);
-        GameObject prizeRecordObj = Instantiate<GameObject>(Resources.Load<GameObject>("Prefabs/UI/DialogInputPrizeCode"));
-        prizeRecordObj.transform.SetParent(transform.parent, false);
+        GameObject inputPrizeCodeDialog = Instantiate<GameObject>(Resources.Load<GameObject>("Prefabs/UI/DialogInputPrizeCode"));
+        inputPrizeCodeDialog.transform.SetParent(transform.parent, false);
     }
 }

@@ -20,12 +20,12 @@ public class DialogPrizeRecord : MonoBehaviour
 
     void ReadPrizeRecordFromServer()
     {
-        var parameters = new Dictionary<string, string>();
+        var headers = new Dictionary<string, string>();
         // The token from PanelPrizeDraw is sent as a bearer Authorization header.
-        parameters.Add("Authorization", "Bearer " + PanelPrizeDraw.Token);
+        headers.Add("Authorization", "Bearer " + PanelPrizeDraw.Token);
 
         PanelWait.Show();
-        Http.Get("http://www.shop.example:8028//api/users/get_my_gifts", parameters, ReadPrizeRecordCallback);
+        Http.Get("http://www.shop.example:8028//api/users/get_my_gifts", headers, ReadPrizeRecordCallback);
     }
 
     void ReadPrizeRecordCallback(Http.ResultType resultType, string result)

@@ -73,9 +73,9 @@ public class PanelPrizeDraw : MonoBehaviour
 		ReadPrizeListFromServer();
 	}
 
-	public void ShowGuideHand(bool b)
+	public void ShowGuideHand(bool show)
 	{
-		guideHand.SetActive(b);
+		guideHand.SetActive(show);
 	}
 
 	void ReadPrizeListFromServer()

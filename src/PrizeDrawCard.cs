@@ -150,12 +150,12 @@ public class PrizeDrawCard : MonoBehaviour
 		this.result = result;
 
 		// int.Parse throws if the label does not hold a plain integer.
-		int t = int.Parse(PanelPrizeDraw.instance.prizeTimes.text);
-		if (t > 0)
+		int times = int.Parse(PanelPrizeDraw.instance.prizeTimes.text);
+		if (times > 0)
 		{
-			t--;
+			times--;
 		}
-		PanelPrizeDraw.instance.prizeTimes.text = t.ToString();
+		PanelPrizeDraw.instance.prizeTimes.text = times.ToString();
 
 		PanelWait.Hide();
 

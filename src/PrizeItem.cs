@@ -13,8 +13,8 @@ public class PrizeItem : MonoBehaviour
 
 	public void SetContent(PhotosLoader photosLoader, string imageUrl, string prizeName)
 	{
-		string[] ss = imageUrl.Split('/');
-		string photoName = ss[ss.Length - 1];
+		string[] urlItems = imageUrl.Split('/');
+		string photoName = urlItems[urlItems.Length - 1];
 		photosLoader.LoadAndSetPhoto(image, imageUrl, photoName, true);
 
 		text.text = prizeName;
