@@ -62,10 +62,10 @@ namespace UI
         private void CheckAPPVersion()
         {
             Debug.logger.Log("检测版本更新");
-            bool b = true;
-            b = Version.VersionManager.GetInstance().AppVersionNeedUpdate();
+            bool needUpdate = true;
+            needUpdate = Version.VersionManager.GetInstance().AppVersionNeedUpdate();
 
-            if (b)
+            if (needUpdate)
             {
                 versionUpdatePanel.SetActive(true);
             }
@@ -102,11 +102,11 @@ namespace UI
         /// <summary>
         /// 检测本地的openid是否合法
         /// </summary>
-        /// <param name="b"></param>
-        private void CheckOpenIdValidCallback(bool b)
+        /// <param name="valid"></param>
+        private void CheckOpenIdValidCallback(bool valid)
         {
-            Debug.Log("CheckOpenIdValidCallback: " + b);
-            if (b)
+            Debug.Log("CheckOpenIdValidCallback: " + valid);
+            if (valid)
             {
                 //用本地保存的openID注册（登录）
                 Account.AccountManager.Instance.RegisterWithLocalOpenId(LoginSuccessCallback);
