@@ -62,8 +62,7 @@ namespace UI
         private void CheckAPPVersion()
         {
             Debug.logger.Log("检测版本更新");
-            bool needUpdate = true;
-            needUpdate = Version.VersionManager.GetInstance().AppVersionNeedUpdate();
+            bool needUpdate = Version.VersionManager.GetInstance().AppVersionNeedUpdate();
 
             if (needUpdate)
             {
