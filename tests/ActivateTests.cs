@@ -1,4 +1,4 @@
-// Jobs of card activation: the activated list read at login and activating a card by QR code (always refused).
+// Tests of card activation: the activated list read at login and activating a card by QR code (always refused).
 using System.Reflection;
 using Activate;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Jobs of the Entry scene: start-up and account.
+// Tests of the Entry scene: start-up and account.
 using System;
 using System.Linq;
 using System.Net.Sockets;

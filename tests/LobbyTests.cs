@@ -1,4 +1,4 @@
-// Jobs of the Lobby: notice, user info, log out, mode buttons, rankings, handbook, app list, activation entry.
+// Tests of the Lobby: notice, user info, log out, mode buttons, rankings, handbook, app list, activation entry.
 using System;
 using System.IO;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Jobs of the prize draw (Lobby panel): prize list, draw, draws earned by a scanned code, prize record, claim.
+// Tests of the prize draw (Lobby panel): prize list, draw, draws earned by a scanned code, prize record, claim.
 using System;
 using System.Linq;
 using UnityEngine;
