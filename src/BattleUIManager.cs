@@ -287,21 +287,21 @@ public class BattleUIManager : MonoBehaviour
 
     public void UpdateBuff(params object[] parameters)
     {
-        // Payload layout: [0] local target flag, [1] buff type, [2] success flag, [3] text added,
-        // [4] text removed.
+        // Payload layout: [0] local target flag, [1] buff type, [2] added flag, [3] icon name,
+        // [4] text shown.
         bool isMyTarget = (bool)parameters[0];
         int type = (int)parameters[1];
-        bool isSucc = (bool)parameters[2];
-        string strAdd = (string)parameters[3];
-        string strRemôve = (string)parameters[4];
+        bool isAdd = (bool)parameters[2];
+        string icon = (string)parameters[3];
+        string sec = (string)parameters[4];
 
         if (isMyTarget)
         {
-            _ui_myPlayer.SetBuff(type,isSucc,strAdd,strRemôve);
+            _ui_myPlayer.SetBuff(type,isAdd,icon,sec);
         }
         else
         {
-            _ui_oppoPlayer.SetBuff(type, isSucc, strAdd, strRemôve);
+            _ui_oppoPlayer.SetBuff(type, isAdd, icon, sec);
         }
     }
 
