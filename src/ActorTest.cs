@@ -108,18 +108,18 @@ public class ActorTest : MonoBehaviour
         // throw if the event sends other types.
         bool mine = (bool)parameters[0];
         // Passed on as the 1-based stat row that the buff belongs to.
-        int her = (int)parameters[1];
+        int type = (int)parameters[1];
         bool isAdd = (bool)parameters[2];
         string buffName = (string)parameters[3];
-        // Read but unused; the row shows buff names, not icons.
-        string buffIconName = (string)parameters[4];
+        // Read but unused; the row shows buff names, not this text.
+        string buffText = (string)parameters[4];
         if (mine)
         {
-            SetBuffUI(localPlayerUI, her, isAdd, buffName);
+            SetBuffUI(localPlayerUI, type, isAdd, buffName);
         }
         else
         {
-            SetBuffUI(remotePlayerUI, her, isAdd, buffName);
+            SetBuffUI(remotePlayerUI, type, isAdd, buffName);
         }
     }
 
