@@ -180,12 +180,12 @@ namespace Room
             // 再添加
             if (newBuffIds.Length >= 0)
             {
-                int speed = ResManager.Instance.GetSkillPropertiesFromTable("2002").value1;
+                int addAtk = ResManager.Instance.GetSkillPropertiesFromTable("2002").value1;
                 for (int i = 0; i < newBuffIds.Length ; i++)
                 {
                     if (newBuffIds[i].Equals("2002"))
                     {
-                        actor.AddBuff(new Buff_2002(speed));
+                        actor.AddBuff(new Buff_2002(addAtk));
                     }
                 }
             }

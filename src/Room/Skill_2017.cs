@@ -4,7 +4,7 @@ using SolreTor;
 namespace Room
 {
     /// <summary>
-    /// Speed buff scaled by the finger comparison, followed by a simple attack. The buff and attack
+    /// Heal buff scaled by the finger comparison, followed by a simple attack. The buff and attack
     /// start on each client once the parameter arrives.
     /// </summary>
     public class Skill_2017 : Skill_SimpleAtk
@@ -36,14 +36,14 @@ namespace Room
                 }
 
                 // Remains 0 when there is no enemy, but is still broadcast so clients continue.
-                int addSpeed = 0;
+                int addHP = 0;
 
                 if (target)
                 {
-                    addSpeed = Skill_Utils.GetValueByFGResult(actor.actorProperties.Finger, target.actorProperties.Finger, properties.value1, properties.value2);
+                    addHP = Skill_Utils.GetValueByFGResult(actor.actorProperties.Finger, target.actorProperties.Finger, properties.value1, properties.value2);
                 }
 
-                this.BroadcastParams(addSpeed);
+                this.BroadcastParams(addHP);
             }
         }
 
@@ -53,8 +53,8 @@ namespace Room
         /// </summary>
         internal override void SetParamsOnClient(params int[] parames)
         {
-            int addSpeed = parames[0];
-            this.actor.AddBuff(new Buff_2017(addSpeed));
+            int addHP = parames[0];
+            this.actor.AddBuff(new Buff_2017(addHP));
 
             if(HaveFlashAnim())
             {
