@@ -297,7 +297,7 @@ public class HostBroadcast : MonoBehaviour
         try
         {
             socketListen.Bind(iepListen);
-            EndPoint edp = (EndPoint)iepListen;
+            EndPoint edp = iepListen;
             while (canListenThreadRun)
             {
                 if (canListen)

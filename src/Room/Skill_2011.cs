@@ -25,7 +25,7 @@ namespace Room
 
             Bullet_TwoWay bullet = go.AddComponent<Bullet_TwoWay>();
             bullet.OnFinish = OnTwoWayFinish;
-            bullet.SetInfo(actor, shootDirection, enemy, (ActorCombat.Effect)null, (ActorCombat.Effect)null, flySpeed, MyActorProperties.atkRange, hurtData);
+            bullet.SetInfo(actor, shootDirection, enemy, null, null, flySpeed, MyActorProperties.atkRange, hurtData);
         }
 
         protected override void OnClientSpawnedPuGongEffect(GameObject go, Vector3 shootDirection, Actor enemy, float flySpeed, HurtData hurtData)

@@ -95,7 +95,7 @@ namespace UI
                         }
                         else
                         {
-                            item = GameObject.Instantiate(roomItem.gameObject).GetComponent<RoomItem>()as RoomItem;
+                            item = GameObject.Instantiate(roomItem.gameObject).GetComponent<RoomItem>();
                             item.transform.SetParent(roomItem.transform.parent,false);
                         }
                         item.gameObject.SetActive(true);
