@@ -435,12 +435,12 @@ public class PlayerControl : MonoBehaviour
 
     public bool CheckVirtualButtonPess()
     {
-        bool flag = false;
+        bool isPressed = false;
         if (_VirtualButton.Pressed)
         {
-            flag = true;
+            isPressed = true;
         }
-        return flag;
+        return isPressed;
     }
 
     public void SkillFinish(params object[] parameters)
