@@ -86,7 +86,7 @@ public class Skill_SimpleAtk : Skill {
         }
 
         //改为闪现并播放，记录流程
-        ChangeSkillIndexTo(6);
+        ChangeSkillIndexTo(MyActor.shanxianSkillIndex);
         // Here the flash effects play before the clip, unlike the chant skill, which plays the
         // clip first.
         PlayFlashEffects(config);
@@ -100,7 +100,7 @@ public class Skill_SimpleAtk : Skill {
                 actor.trans.position = Vector3.MoveTowards(actor.trans.position, this.shanxianPos, shanxianSpeed * Time.deltaTime);
                 if ( Vector3.Distance(actor.trans.position, this.shanxianPos) <= 0.5f ) {
                     actor.trans.position = this.shanxianPos;
-                    ChangeSkillIndexTo(0);
+                    ChangeSkillIndexTo(MyActor.pugongSkillIndex);
                     PlaySkillAnim(false);
                     // Attack effects start only after arriving, so the hit originates at the flash
                     // position.

@@ -136,7 +136,7 @@ namespace Room {
 
                 // Extra trail effects 3 and 4 go out only during a normal attack (index 0), and
                 // only for actor 1010.
-                if (currSkillIndex == 0)
+                if (currSkillIndex == MyActor.pugongSkillIndex)
                 {
                     switch (actor.actorId)
                     {
@@ -165,7 +165,7 @@ namespace Room {
                 target = targets[0] as MyActor;
             }
 
-            if ((target)&& currSkillIndex == 0)
+            if ((target)&& currSkillIndex == MyActor.pugongSkillIndex)
             {
                 //注意第2个特效的粒子是SMR物体的子集（特殊处理）
                 if (!config.effects[1].particle || config.effects[1].particle.transform.parent)
@@ -179,7 +179,7 @@ namespace Room {
                 }
             }
 
-            if (currSkillIndex == 0)
+            if (currSkillIndex == MyActor.pugongSkillIndex)
             {
                 switch (actor.actorId)
                 {
@@ -215,7 +215,7 @@ namespace Room {
             {
                 actor.AddBuff(new Buff_2004(config.effects[effectIndex]));
             }
-            else if (currSkillIndex == 0)
+            else if (currSkillIndex == MyActor.pugongSkillIndex)
             {
                 //注意第2个特效的粒子是SMR物体的子集（特殊处理）
                 if (config.effects[1].particle && !config.effects[1].particle.transform.parent)
@@ -293,14 +293,14 @@ namespace Room {
 
                             // Skill config 6 is the flash. haveFlashAnim requires at least 7
                             // configs, so this index exists.
-                            ChangeSkillIndexTo(6);
+                            ChangeSkillIndexTo(MyActor.shanxianSkillIndex);
                             PlayFlashEffects(config);
 
                             flow = Flow.Flash;
                         }
                         else
                         {
-                            ChangeSkillIndexTo(0);
+                            ChangeSkillIndexTo(MyActor.pugongSkillIndex);
                             ExcuteNorAtk();
 
                             flow = Flow.NorAtk;
@@ -313,7 +313,7 @@ namespace Room {
                     if(Vector3.Distance(actor.trans.position,shanxianPos) <= 0.5f)
                     {
                         actor.trans.position = shanxianPos;
-                        ChangeSkillIndexTo(0);
+                        ChangeSkillIndexTo(MyActor.pugongSkillIndex);
                         ExcuteNorAtk();
 
                         flow = Flow.NorAtk;

@@ -9,7 +9,7 @@ namespace Room
     /// </summary>
     public class Skill_2017 : Skill_SimpleAtk
     {
-        public Skill_2017() : base(0)
+        public Skill_2017() : base(MyActor.pugongSkillIndex)
         {
             if (Res.ResManager.Instance.hasInit)
             {
@@ -21,7 +21,7 @@ namespace Room
         {
             // Flow reset. The attack itself starts in SetParamsOnClient, not here.
             flow = Flow.None;
-            ChangeSkillIndexTo(0);
+            ChangeSkillIndexTo(MyActor.pugongSkillIndex);
 
             if (actor.HasAuthority)
             {
@@ -62,7 +62,7 @@ namespace Room
             }
             else
             {
-                ChangeSkillIndexTo(0);
+                ChangeSkillIndexTo(MyActor.pugongSkillIndex);
                 PlaySkillAnim(true);
 
                 ExcuteAtkEffects();

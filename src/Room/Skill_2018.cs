@@ -8,7 +8,7 @@ namespace Room
     /// </summary>
     public class Skill_2018 : Skill_SimpleAtk
     {
-        public Skill_2018() : base(0)
+        public Skill_2018() : base(MyActor.pugongSkillIndex)
         {
             if (Res.ResManager.Instance.hasInit)
             {
@@ -18,7 +18,7 @@ namespace Room
 
         protected override void OnStart()
         {
-            ChangeSkillIndexTo(0);
+            ChangeSkillIndexTo(MyActor.pugongSkillIndex);
 
             if (actor.HasAuthority)
             {
@@ -44,7 +44,7 @@ namespace Room
             }
             else
             {
-                ChangeSkillIndexTo(0);
+                ChangeSkillIndexTo(MyActor.pugongSkillIndex);
                 PlaySkillAnim(true);
 
                 ExcuteAtkEffects();

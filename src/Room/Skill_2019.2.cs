@@ -5,14 +5,14 @@ using UI;
 
 namespace Room {
     public class Skill_2019: Skill_SimpleAtk {//电光火石
-        public Skill_2019() : base(0) {
+        public Skill_2019() : base(MyActor.pugongSkillIndex) {
             if ( ResManager.Instance.hasInit ) {
                 this.properties = ResManager.Instance.GetSkillPropertiesFromTable("2019");
             }
         }
 
         protected override void OnStart() {
-            ChangeSkillIndexTo(0);
+            ChangeSkillIndexTo(MyActor.pugongSkillIndex);
             if ( this.actor.HasAuthority ) {
                 // Only the authoritative side picks the target; the loop keeps the last actor from
                 // another team, so with several enemies the later one in the scene array wins.
@@ -32,7 +32,7 @@ namespace Room {
             if(HaveFlashAnim()) {//有闪现
                 this.StartFlash();
             }else {//无闪现
-                ChangeSkillIndexTo(0);
+                ChangeSkillIndexTo(MyActor.pugongSkillIndex);
                 PlaySkillAnim(true);
                 ExcuteAtkEffects();
             }

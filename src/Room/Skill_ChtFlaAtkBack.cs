@@ -37,7 +37,7 @@ namespace Room {
         /// subclass can set it false to hold the flow until its own chant work is done.
         /// </summary>
         protected override void OnStart() {
-            ChangeSkillIndexTo(5);
+            ChangeSkillIndexTo(MyActor.yinchangSkillIndex);
             this.hasSpawnYinChangEff = false;
             this.spawnYinChangEffTimer = 0.0f;
             this.hasYinChangAnimFinish = false;
@@ -119,12 +119,12 @@ namespace Room {
                     }
 
                     //改为闪现并播放，记录流程
-                    ChangeSkillIndexTo(6);
+                    ChangeSkillIndexTo(MyActor.shanxianSkillIndex);
                     PlaySkillAnim(false);
                     PlayFlashEffects(config);
                     this.flow = Flow.Flash;//转到闪现位置
                 } else {//没有闪现动画且吟唱完成后，开始平砍
-                    ChangeSkillIndexTo(0);
+                    ChangeSkillIndexTo(MyActor.pugongSkillIndex);
                     PlaySkillAnim(false);
                     spawnEffTimer = 0.0f;
                     hasSpawnedNorAtkEff = false;
@@ -139,7 +139,7 @@ namespace Room {
             // it covers about 0.33 units per 60 fps frame.
             if ( Vector3.Distance(actor.trans.position, this.shanxianPos) <= 0.5f ) {
                 actor.trans.position = this.shanxianPos;
-                ChangeSkillIndexTo(0);
+                ChangeSkillIndexTo(MyActor.pugongSkillIndex);
                 PlaySkillAnim(false);
                 spawnEffTimer = 0.0f;
                 hasSpawnedNorAtkEff = false;
@@ -184,7 +184,7 @@ namespace Room {
                 if ( info.normalizedTime > animFinishTime ) {
                     // The flash back reuses the flash clip at index 6 and returns to originPos.
                     if ( haveFlashAnim() ) {//有闪现，转闪现
-                        ChangeSkillIndexTo(6);
+                        ChangeSkillIndexTo(MyActor.shanxianSkillIndex);
                         PlaySkillAnim(false);
                         flow = Flow.FlashBack;
                     } else {
@@ -223,7 +223,7 @@ namespace Room {
             }
             // Only during the normal attack, index 0: body-mounted weapon effects have no bullet,
             // so each client schedules the hit itself.
-            if ( target && currSkillIndex == 0 ) {
+            if ( target && currSkillIndex == MyActor.pugongSkillIndex ) {
                 //客户端在本端自动产生产生手持特效击中目标后的产生的特效
                 if ( !config.effects[1].particle || config.effects[1].particle.transform.parent ) {
                     if ( config.effects[1].particle ) {
@@ -289,9 +289,9 @@ namespace Room {
             }
             // Index 5 is the chant and index 0 the normal attack; flash effects at index 6 are not
             // spawned here.
-            if ( currSkillIndex == 5 ) {
+            if ( currSkillIndex == MyActor.yinchangSkillIndex ) {
                 ClientSpawnYinChangEffect(effectIndex, shootDirection, targetNetIds, hurtData);
-            } else if ( currSkillIndex == 0 ) {
+            } else if ( currSkillIndex == MyActor.pugongSkillIndex ) {
                 ClientSpawnPuGongEffect(effectIndex, shootDirection, targetNetIds, hurtData);
             }
         }
