@@ -1,4 +1,4 @@
-// Jobs of the ActorTest scene: a host, fighters from their prefabs, skills 2001-2021 run to their finish, and the rules
+// Tests of the ActorTest scene: a host, fighters from their prefabs, skills 2001-2021 run to their finish, and the rules
 // of buffs, heals, hits and HP/buff exchanges the battle core rests on.
 using System;
 using System.Collections.Generic;

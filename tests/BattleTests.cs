@@ -1,4 +1,4 @@
-// Jobs of the battle scenes (BattleOnline_AR / BattleOnline_MR): one player in this process (the host with its local
+// Tests of the battle scenes (BattleOnline_AR / BattleOnline_MR): one player in this process (the host with its local
 // client), two players each in their own process and network namespace. What lies behind the card-activation check
 // starts from the state it leads to; the check itself stays in force.
 using System;

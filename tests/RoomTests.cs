@@ -1,4 +1,4 @@
-// Jobs of the Room scene: LAN rooms between players on separate hosts. Each host is a network namespace made here
+// Tests of the Room scene: LAN rooms between players on separate hosts. Each host is a network namespace made here
 // (linked by a bridge in one more namespace of ours) running the game's server stand-in and an example/ process.
 using System;
 using System.Collections.Generic;
