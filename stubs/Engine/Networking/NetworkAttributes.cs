@@ -1,4 +1,5 @@
-// Stand-in for UNet's [Command], [ClientRpc] and [NetworkSettings]: attributes only (there is no weaver).
+// Stand-in for UNet's [Command], [ClientRpc] and [NetworkSettings]: attributes only; the weaver (stubs/Weaver) acts on
+// the first two.
 using System;
 
 namespace UnityEngine.Networking
