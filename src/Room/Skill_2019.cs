@@ -1,114 +1,42 @@
-using UnityEngine;
 using SolreTor;
+using UnityEngine;
+using Res;
+using UI;
 
-namespace Room
-{
-    /// <summary>
-    /// 回复血量buff
-    /// </summary>
-    public class Buff_2019 : Buff
-    {
-        /// <summary>
-        /// Heal buff that lasts until the owner's round ends; the heal is applied once in OnFinish,
-        /// not spread over updates.
-        /// </summary>
-        public Buff_2019(int addHP) : base(Type.Buff, WayOfLife.MyRoundEnd, 0f)
-        {
-            values = new Value[]
-            {
-                new Value(ValueType.Rec,addHP),
-            };
-        }
-
-        protected override void OnStart()
-        {
-            // The shown amount is zeroed when lethal command is present, so the "+value" label
-            // matches what OnFinish will actually heal.
-            int value = values[0].value;
-            //如果有2020致命命令，则移除回复技能的回复效果
-            if (actor.HasBuff(typeof(DeBuff_2020)))
-            {
-                value = 0;
-            }
-            (actor.actorProperties as MyActorProperties).SendPropertiesEvent();
-            // The trailing arguments are the event payload: true marks the buff as added, with its
-            // id and the displayed heal text.
-            EventManager.SendEvent(EventNames.AddOrRemoveBuff, actor.HasAuthority, 3, true, "2019", "+" + value);
-        }
-
-        protected override void OnUpdate()
-        {
-
-        }
-
-        protected override void OnFinish()
-        {
-            int addHp = values[0].value;
-            // The debuff is checked again at finish, so a lethal command applied after this buff
-            // started still cancels the whole heal.
-            if (actor.HasBuff(typeof(DeBuff_2020)))
-            {
-                addHp = 0;
-            }
-            // A zero heal still runs the effect and the floating number, which then shows 0.
-            actor.actorProperties.AddHP(addHp);
-            GameObject obj = Instantiate(Resources.Load("Effects/BuffAndSkill/900015")) as GameObject;
-            // The effect is scheduled for destruction before parenting; parenting does not cancel
-            // the 2 second timer.
-            Destroy(obj, 2f);
-            obj.transform.SetParent(actor.transform, false);
-            ParticleSystem particle = obj.GetComponent<ParticleSystem>();
-            if (particle)
-            {
-                particle.Play();
-            }
-            // The number pops at a random offset around the hurt point, up to 0.5 sideways and 0
-            // to 1 upward, so repeated heals don't overlap exactly.
-            AddHP.Add(actor.HurtPos + new Vector3(UnityEngine.Random.Range(-0.5f, 0.5f), UnityEngine.Random.Range(0, 1f), UnityEngine.Random.Range(-0.5f, 0.5f)), actor.trans.up, addHp);
-            (actor.actorProperties as MyActorProperties).SendPropertiesEvent();
-            // false marks removal; the empty text clears the buff's label.
-            EventManager.SendEvent(EventNames.AddOrRemoveBuff, actor.HasAuthority, 3, false, "2019", string.Empty);
-        }
-    }
-    /// <summary>
-    /// 致命命令Buff
-    /// </summary>
-    public class DeBuff_2020 : Buff
-    {
-        /// <summary>
-        /// Kept so OnFinish can remove the same effect instance that OnStart attached.
-        /// </summary>
-        private GameObject effect;
-
-        /// <summary>
-        /// Carries no values; its only effect on healing comes from Buff_2019 checking for it by
-        /// type.
-        /// </summary>
-        public DeBuff_2020() : base(Type.DeBuff, WayOfLife.MyRoundEnd, 0f) { }
-
-        protected override void OnStart()
-        {
-            effect = Instantiate(Resources.Load("Effects/BuffAndSkill/900016")) as GameObject;
-            effect.transform.SetParent(actor.transform, false);
-            ParticleSystem particle = effect.GetComponent<ParticleSystem>();
-            if (particle)
-            {
-                particle.Play();
+namespace Room {
+    public class Skill_2019: Skill_SimpleAtk {//电光火石
+        public Skill_2019() : base(MyActor.pugongSkillIndex) {
+            if ( ResManager.Instance.hasInit ) {
+                this.properties = ResManager.Instance.GetSkillPropertiesFromTable("2019");
             }
         }
 
-        protected override void OnUpdate()
-        {
-
-        }
-
-        protected override void OnFinish()
-        {
-            // Guards against the effect already being destroyed, for example along with the actor.
-            if (effect)
-            {
-                Destroy(effect);
+        protected override void OnStart() {
+            ChangeSkillIndexTo(MyActor.pugongSkillIndex);
+            if ( this.actor.HasAuthority ) {
+                // Only the authoritative side picks the target; the loop keeps the last actor from
+                // another team, so with several enemies the later one in the scene array wins.
+                SolreTor.Actor[] others = Actor.FindAllActorsInScene();
+                for(int i=0;i<others.Length;i++ ) {
+                    if ( others[i].actorProperties.Team != this.actor.actorProperties.Team ) {
+                        this.target = others[i] as MyActor;
+                        this.targetIds = new uint[] { this.target.actorNetwork.netId.Value };
+                    }
+                }
+            }
+            // The buff is added on every side before branching, whether or not a flash clip
+            // exists.
+            this.actor.AddBuff(new Buff_2019(this.properties.value1));
+            // Flash is chosen when the actor has at least seven skill configs, since index 6 holds
+            // the flash clip.
+            if(HaveFlashAnim()) {//有闪现
+                this.StartFlash();
+            }else {//无闪现
+                ChangeSkillIndexTo(MyActor.pugongSkillIndex);
+                PlaySkillAnim(true);
+                ExcuteAtkEffects();
             }
         }
+
     }
 }
