@@ -6,7 +6,7 @@ public class FadeInOutCtrl : MonoBehaviour {
 
     public Component[] _component;
 
-    bool _boolean = true;
+    bool _isLooping = true;
 
 	void Awake () 
     {
@@ -21,14 +21,14 @@ public class FadeInOutCtrl : MonoBehaviour {
 	}
 	void OnEnable()
     {
-        _boolean = true;
+        _isLooping = true;
         StartCoroutine(IEfadeinoutLoop());
     }
 
     void OnDisable()
     {
         // Full alpha is restored on disable so the element is not left hidden mid-fade.
-        _boolean = false;
+        _isLooping = false;
         foreach (Component comp in _component)
         {
             if (comp is UnityEngine.UI.Graphic)
@@ -46,7 +46,7 @@ public class FadeInOutCtrl : MonoBehaviour {
 
     IEnumerator IEfadeinoutLoop()
     {
-        while (_boolean)
+        while (_isLooping)
         {
             // Graphics pulse one after another for 1 s each, so three graphics make a 3 s cycle.
             foreach (Component comp in _component)
