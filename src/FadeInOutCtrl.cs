@@ -53,8 +53,6 @@ public class FadeInOutCtrl : MonoBehaviour {
             {
                 if (comp is Graphic)
                 {
-                    Color color = Color.black;
-                    color.a = 0;
                     (comp as Graphic).CrossFadeAlpha(1f, 0.5f, true);
                     yield return new WaitForSeconds(0.5f);
                     (comp as Graphic).CrossFadeAlpha(0f, 0.5f, true);
