@@ -207,7 +207,7 @@ public class BattleManager : MonoBehaviour
     void InitDebug()
     {
         //初始化debug调试界面
-        _debugCanvas_Obj.SetActive(UI_OpenDebug._boolean);
+        _debugCanvas_Obj.SetActive(UI_OpenDebug._isDebugMode);
     }
 
     /// <summary>

@@ -353,7 +353,7 @@ public class BattleTests
         }
         finally
         {
-            UI_OpenDebug._boolean = false;
+            UI_OpenDebug._isDebugMode = false;
         }
     }
 
