@@ -57,12 +57,12 @@ public class ResetRectCanvas : MonoBehaviour
         if (cam.pixelWidth <= 0 || cam.pixelHeight <= 0) return;
 
         // 屏幕的顶点（屏幕空间坐标系）对应的世界坐标
-        Vector3 cam_topRight = cam.ScreenToWorldPoint(new Vector3(0, 0, PlaneDistance));
-        Vector3 cam_bottomLeft = cam.ScreenToWorldPoint(new Vector3(cam.pixelWidth, -cam.pixelHeight, PlaneDistance));
+        Vector3 cam_topLeft = cam.ScreenToWorldPoint(new Vector3(0, 0, PlaneDistance));
+        Vector3 cam_bottomRight = cam.ScreenToWorldPoint(new Vector3(cam.pixelWidth, -cam.pixelHeight, PlaneDistance));
 
         // 计算宽、高
-        float new_wordScreenWidth = cam_bottomLeft.x - cam_topRight.x;
-        float new_wordScreenHeight = cam_topRight.y - cam_bottomLeft.y;
+        float new_wordScreenWidth = cam_bottomRight.x - cam_topLeft.x;
+        float new_wordScreenHeight = cam_topLeft.y - cam_bottomRight.y;
 
 
         if (new_wordScreenWidth <= 0) return;
