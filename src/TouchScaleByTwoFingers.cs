@@ -170,7 +170,7 @@ public class TouchScaleByTwoFingers : MonoBehaviour
             {
                 // Either touch of the pair ending clears the baselines, so the next two-finger
                 // gesture does not start from the old distance, angle and position.
-                TwoPointUpdate((Vector3)Input.GetTouch(0).position, (Vector3)Input.GetTouch(1).position, (Input.GetTouch(0).phase == TouchPhase.Ended || Input.GetTouch(1).phase == TouchPhase.Ended));
+                TwoPointUpdate(Input.GetTouch(0).position, Input.GetTouch(1).position, (Input.GetTouch(0).phase == TouchPhase.Ended || Input.GetTouch(1).phase == TouchPhase.Ended));
             }
         }
         
