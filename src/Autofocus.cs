@@ -28,7 +28,7 @@ public class Autofocus : MonoBehaviour
         if (Input.GetMouseButtonUp(0))
         {
             // A tap that selected a UI element counts as a button press, not a focus request.
-            bool over = EventSystem.current.currentSelectedGameObject != null ? true : false;
+            bool over = EventSystem.current.currentSelectedGameObject != null;
 
             if (!over)
                 StartCoroutine(TriggerAutofocus());

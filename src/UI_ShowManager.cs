@@ -50,7 +50,7 @@ public class UI_ShowManager : MonoBehaviour
 
     void Start()
     {
-        _isFrontCamera = CameraDevice.Instance.GetCameraDirection() == CameraDevice.CameraDirection.CAMERA_FRONT ? true : false;
+        _isFrontCamera = CameraDevice.Instance.GetCameraDirection() == CameraDevice.CameraDirection.CAMERA_FRONT;
         _currenModel = Model.Scanr;
         SetUI(false);
     }
