@@ -8,7 +8,7 @@ public class ScaleLoop : MonoBehaviour
 
     Transform trans;
     float scale;
-    float r;
+    float radian;
 
     void Awake()
     {
@@ -17,10 +17,10 @@ public class ScaleLoop : MonoBehaviour
 
     void Update()
     {
-        r += speed * Time.deltaTime;
+        radian += speed * Time.deltaTime;
         // Sine is mapped from -1..1 to 0..1, so scale swings between minScale and maxScale; at
         // speed 5 one cycle takes about 1.26 s.
-        scale = minScale + (Mathf.Sin(r) * 0.5f + 0.5f) * (maxScale - minScale);
+        scale = minScale + (Mathf.Sin(radian) * 0.5f + 0.5f) * (maxScale - minScale);
         trans.localScale = new Vector3(scale, scale, scale); 
     }
 }
