@@ -31,12 +31,12 @@ public class UI_DebugManager : MonoBehaviour {
             }
             for (int i = 0; i < actorList.Count; i++)
             {
-                GameObject temp = Instantiate(_selectItem);
-                temp.transform.SetParent(_content);
-                temp.transform.localPosition = Vector3.zero;
-                temp.transform.localRotation = Quaternion.identity;
-                temp.transform.localScale = Vector3.one;
-                temp.GetComponent<UI_DebugSelectItem>().Actor(actorList[i]);
+                GameObject item = Instantiate(_selectItem);
+                item.transform.SetParent(_content);
+                item.transform.localPosition = Vector3.zero;
+                item.transform.localRotation = Quaternion.identity;
+                item.transform.localScale = Vector3.one;
+                item.GetComponent<UI_DebugSelectItem>().Actor(actorList[i]);
             }
         }
 
@@ -51,12 +51,12 @@ public class UI_DebugManager : MonoBehaviour {
             }
             for (int i = 0; i < skillList.Count; i++)
             {
-                GameObject temp = Instantiate(_selectItem);
-                temp.transform.SetParent(_content);
-                temp.transform.localPosition = Vector3.zero;
-                temp.transform.localRotation = Quaternion.identity;
-                temp.transform.localScale = Vector3.one;
-                temp.GetComponent<UI_DebugSelectItem>().Skill(skillList[i]);
+                GameObject item = Instantiate(_selectItem);
+                item.transform.SetParent(_content);
+                item.transform.localPosition = Vector3.zero;
+                item.transform.localRotation = Quaternion.identity;
+                item.transform.localScale = Vector3.one;
+                item.GetComponent<UI_DebugSelectItem>().Skill(skillList[i]);
             }
         }
     }
