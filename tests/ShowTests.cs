@@ -1,4 +1,4 @@
-// Jobs of the Show scene: card figures, photo mode, sharing, cloud recognition, autofocus.
+// The Show scene: card figures, photo mode, sharing, cloud recognition, autofocus.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
