@@ -32,13 +32,13 @@ public class EyewearSwitcherPortraint : MonoBehaviour
 
     void CloneCamera(ref Camera cam, bool isTop)
     {
-        GameObject obj = new GameObject(isTop ? "CameraUp" : "CameraBottom");
+        GameObject cameraObj = new GameObject(isTop ? "CameraUp" : "CameraBottom");
 
         // Sharing the original camera's parent keeps the ±0.03 vertical offsets relative to the
         // same rig.
-        obj.transform.SetParent(_camera.transform.parent);
+        cameraObj.transform.SetParent(_camera.transform.parent);
 
-        cam = obj.AddComponent<Camera>();
+        cam = cameraObj.AddComponent<Camera>();
 
         if (isTop)
         {

@@ -25,11 +25,11 @@ public class TipBorttom : MonoBehaviour
     {
         if (!currTip)
         {
-            GameObject obj = GameObject.Instantiate(Resources.Load<GameObject>("UI/TipBorttom"));
+            GameObject tipObj = GameObject.Instantiate(Resources.Load<GameObject>("UI/TipBorttom"));
             // The scene needs an object named "Canvas".
-            obj.transform.SetParent(GameObject.Find("Canvas").transform, false);
-            currTip = obj.GetComponent<TipBorttom>();
-            currTip.trans = obj.GetComponent<RectTransform>();
+            tipObj.transform.SetParent(GameObject.Find("Canvas").transform, false);
+            currTip = tipObj.GetComponent<TipBorttom>();
+            currTip.trans = tipObj.GetComponent<RectTransform>();
             currTip.kb = new BMath.KB(4, 300, 15, 900);
             // This is set only when the tip is created, so later Show calls keep the first
             // duration. A value of 0 or less keeps the tip until Hide.

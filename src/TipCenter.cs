@@ -29,10 +29,10 @@ public class TipCenter : MonoBehaviour
     {
         if (!currTip)
         {
-            GameObject obj = GameObject.Instantiate(Resources.Load<GameObject>("UI/TipCenter"));
-            obj.transform.SetParent(GameObject.Find("Canvas").transform, false);
-            currTip = obj.GetComponent<TipCenter>();
-            currTip.trans = obj.GetComponent<RectTransform>();
+            GameObject tipObj = GameObject.Instantiate(Resources.Load<GameObject>("UI/TipCenter"));
+            tipObj.transform.SetParent(GameObject.Find("Canvas").transform, false);
+            currTip = tipObj.GetComponent<TipCenter>();
+            currTip.trans = tipObj.GetComponent<RectTransform>();
             currTip.kb = new BMath.KB(2, 350, 8, 900);
             currTip.time = time;
         }
