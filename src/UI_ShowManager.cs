@@ -63,15 +63,15 @@ public class UI_ShowManager : MonoBehaviour
     {
         if (_currenTargets.Count >= 1)
         {
-            GameObject _obj = _currenTargets.FirstOrDefault();
-            _obj.SetActive(true);
-            _obj.transform.SetParent(_arCamera_obj.transform, true);
-            _obj.transform.localPosition = new Vector3(0,0,0);
-            _obj.transform.localScale = new Vector3(0.1f, 0.1f, 0.1f);
+            GameObject _actor_obj = _currenTargets.FirstOrDefault();
+            _actor_obj.SetActive(true);
+            _actor_obj.transform.SetParent(_arCamera_obj.transform, true);
+            _actor_obj.transform.localPosition = new Vector3(0,0,0);
+            _actor_obj.transform.localScale = new Vector3(0.1f, 0.1f, 0.1f);
             // Placed at the camera origin at one tenth scale and turned 180 degrees about Y.
-            _obj.transform.localRotation = Quaternion.AngleAxis(180, Vector3.up);
-            _obj.GetComponent<TouchScaleByTwoFingers>().enabled = true;
-            _obj.GetComponent<TouchRotateByOneFinger>().enabled = true;
+            _actor_obj.transform.localRotation = Quaternion.AngleAxis(180, Vector3.up);
+            _actor_obj.GetComponent<TouchScaleByTwoFingers>().enabled = true;
+            _actor_obj.GetComponent<TouchRotateByOneFinger>().enabled = true;
             _currenTargets.Clear();
         }
     }
@@ -95,16 +95,16 @@ public class UI_ShowManager : MonoBehaviour
 
 
             //生成当前扫描到的模型
-            string _obj_name = _currenTargets.FirstOrDefault().name.Remove(4, 7);
+            string _actor_name = _currenTargets.FirstOrDefault().name.Remove(4, 7);
             // Remove(4, 7) drops 7 characters from index 4, so "abcd1234567xy" becomes "abcdxy". A
             // name shorter than 11 characters throws.
-            GameObject _obj = (GameObject)Instantiate(Resources.Load("Prefabs/Show/Actor/" + _obj_name));
-            _obj.transform.SetParent(_arCamera_obj.transform, true);
-            _obj.transform.localPosition = new Vector3(0, 0, 0);
-            _obj.transform.localScale = new Vector3(0.1f, 0.1f, 0.1f);
-            _obj.transform.localRotation = Quaternion.AngleAxis(180, Vector3.up);
-            TouchScaleByTwoFingers _scaleByTwoFingers = _obj.AddComponent<TouchScaleByTwoFingers>();
-            TouchRotateByOneFinger _rotateByOneFinger = _obj.AddComponent<TouchRotateByOneFinger>();
+            GameObject _actor_obj = (GameObject)Instantiate(Resources.Load("Prefabs/Show/Actor/" + _actor_name));
+            _actor_obj.transform.SetParent(_arCamera_obj.transform, true);
+            _actor_obj.transform.localPosition = new Vector3(0, 0, 0);
+            _actor_obj.transform.localScale = new Vector3(0.1f, 0.1f, 0.1f);
+            _actor_obj.transform.localRotation = Quaternion.AngleAxis(180, Vector3.up);
+            TouchScaleByTwoFingers _scaleByTwoFingers = _actor_obj.AddComponent<TouchScaleByTwoFingers>();
+            TouchRotateByOneFinger _rotateByOneFinger = _actor_obj.AddComponent<TouchRotateByOneFinger>();
             _scaleByTwoFingers.canRotate = false;
             _scaleByTwoFingers.enabled = false;
             _rotateByOneFinger.autoRotate = false;
@@ -160,12 +160,12 @@ public class UI_ShowManager : MonoBehaviour
 
     private void ShowPhoto(Texture2D texture, byte[] bytes)
     {
-        GameObject _obj = (GameObject)Instantiate(Resources.Load("Prefabs/UI/Show/img_Panel"));
-        _obj.transform.SetParent(_uiCanvas, false);
-        _obj.transform.localPosition = Vector3.zero;
-        _obj.transform.localRotation = Quaternion.identity;
+        GameObject _imgPanel_obj = (GameObject)Instantiate(Resources.Load("Prefabs/UI/Show/img_Panel"));
+        _imgPanel_obj.transform.SetParent(_uiCanvas, false);
+        _imgPanel_obj.transform.localPosition = Vector3.zero;
+        _imgPanel_obj.transform.localRotation = Quaternion.identity;
 
-        UI_ShowImgItem _item = _obj.GetComponent<UI_ShowImgItem>();
+        UI_ShowImgItem _item = _imgPanel_obj.GetComponent<UI_ShowImgItem>();
         _item.Init(texture,bytes);
     }
 
